@@ -7,7 +7,6 @@ using Welririx.UI.Web.Controls;
 using Welririx.Core.Data.Paging;
 using Welririx.Core.Extensions;
 using System.Xml.Linq;
-using Welririx.Debugging;
 
 namespace Welririx.Search.Service
 {
