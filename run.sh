@@ -1,0 +1,88 @@
+#!/usr/bin/env bash
+# The project's commands:  ./run.sh test | start | stop
+#   test   installs what is missing, sets up the database, builds, runs every test and prints
+#          "N passed, N failed" last
+#   start  installs what is missing, sets up the database, builds, starts fastcgi-mono-server4
+#          and nginx on 127.0.0.1:8080 and prints the URLs
+#   stop   ends exactly the servers that start started
+set -euo pipefail
+cd "$(dirname "$0")"
+ROOT="$(pwd)"
+RUN="$ROOT/.run"
+export MONO_ENV_OPTIONS="${MONO_ENV_OPTIONS:---debug}"
+export DOTNET_CLI_TELEMETRY_OPTOUT=1 DOTNET_NOLOGO=1
+
+install_missing() {
+    local need=()
+    command -v mono >/dev/null || need+=(mono-complete)
+    command -v fastcgi-mono-server4 >/dev/null || need+=(mono-fastcgi-server4)
+    [ -x /usr/sbin/nginx ] || need+=(nginx-light)
+    [ -x /usr/lib/postgresql/15/bin/postgres ] || need+=(postgresql-15)
+    command -v psql >/dev/null || need+=(postgresql-client-15)
+    if [ ${#need[@]} -gt 0 ]; then
+        apt-get update -qq
+        DEBIAN_FRONTEND=noninteractive apt-get install -y -qq "${need[@]}" >/dev/null
+    fi
+}
+
+setup_database() {
+    [ -d /etc/postgresql/15/main ] || pg_createcluster 15 main >/dev/null
+    pg_ctlcluster 15 main status >/dev/null 2>&1 || pg_ctlcluster 15 main start
+    local q="psql -qtAc"
+    su postgres -c "$q \"SELECT 1 FROM pg_roles WHERE rolname = 'welririx'\"" | grep -q 1 ||
+        su postgres -c "$q \"CREATE ROLE welririx LOGIN PASSWORD 'welririx'\""
+    su postgres -c "$q \"SELECT 1 FROM pg_database WHERE datname = 'welririx'\"" | grep -q 1 ||
+        su postgres -c "$q \"CREATE DATABASE welririx OWNER welririx\""
+    PGPASSWORD=welririx psql -q -v ON_ERROR_STOP=1 -h 127.0.0.1 -U welririx -d welririx \
+        -f db/schema.sql -f db/seed.sql >/dev/null
+}
+
+build() {
+    dotnet build -nologo -v q -clp:ErrorsOnly Welririx.Search.slnx
+}
+
+run_tests() {
+    rm -rf "$RUN/tests"
+    set +e
+    dotnet test -nologo --no-build -v q tests/Welririx.Search.Tests \
+        --logger "trx;LogFileName=results.trx" --results-directory "$RUN/tests"
+    local rc=$?
+    set -e
+    python3 - "$RUN/tests/results.trx" <<'PY'
+import sys, xml.etree.ElementTree as ET
+try:
+    c = ET.parse(sys.argv[1]).getroot().find('.//{*}Counters').attrib
+    print(f"{c['passed']} passed, {int(c['failed']) + int(c.get('error', 0))} failed")
+except Exception:
+    print("0 passed, 1 failed")
+PY
+    return $rc
+}
+
+case "${1:-}" in
+    test)
+        install_missing; setup_database; build; run_tests ;;
+    start)
+        install_missing; setup_database; build
+        mkdir -p "$RUN"
+        "$0" stop >/dev/null 2>&1 || true
+        export MONO_IOMAP=all
+        nohup /usr/bin/fastcgi-mono-server4 /applications=/:"$ROOT/web" /socket=tcp:127.0.0.1:9000 \
+            >"$RUN/fastcgi.log" 2>&1 &
+        echo $! >"$RUN/fastcgi.pid"
+        mkdir -p "$RUN/nginx"
+        /usr/sbin/nginx -p "$RUN/nginx" -c "$ROOT/web/nginx.conf" -g "pid $RUN/nginx.pid;"
+        for i in $(seq 60); do curl -s -o /dev/null 127.0.0.1:8080/ && break; sleep 1; done
+        echo "Example:               http://127.0.0.1:8080/Example.aspx"
+        echo "Generic search:        http://127.0.0.1:8080/GenericSearch.aspx"
+        echo "Custom search:         http://127.0.0.1:8080/CustomSearch.aspx?Path=EmployeeSearch.ascx&Title=Employees"
+        echo "System search popup:   http://127.0.0.1:8080/GenericSystemSearch.aspx?cFam=Resources&cTable=Department&cBind=Department.Code"
+        echo "Stop with: ./run.sh stop" ;;
+    stop)
+        for f in nginx fastcgi; do
+            [ -f "$RUN/$f.pid" ] && kill "$(cat "$RUN/$f.pid")" 2>/dev/null || true
+            rm -f "$RUN/$f.pid"
+        done ;;
+    *)
+        echo "usage: $0 test|start|stop" >&2; exit 2 ;;
+esac
