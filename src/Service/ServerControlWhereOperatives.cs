@@ -94,10 +94,10 @@ namespace Welririx.Search.Service
                 where IsCorrectItem(item, id)
                 select new
                 {
-                    // For monk "A.B.Person" and dest "Name", bind is "A.B.Person" and moniker
+                    // For monk "A.B.Person" and dest "Name", moniker is "A.B.Person" and bind
                     // becomes "Person.Name"; a monk with no dot is used whole.
-                    bind = item.Attribute("monk").Value,
-                    moniker = item.Attribute("monk").Value.Substring(item.Attribute("monk").Value.LastIndexOf(".") + 1) + "." + item.Attribute("dest").Value
+                    moniker = item.Attribute("monk").Value,
+                    bind = item.Attribute("monk").Value.Substring(item.Attribute("monk").Value.LastIndexOf(".") + 1) + "." + item.Attribute("dest").Value
                 };
 
             // When several ITEM elements match the id, only the first one is used.

@@ -96,17 +96,19 @@ namespace Welririx.Core.Data
     }
 
     /// <summary>
-    /// A group of where operatives, put in parentheses.
+    /// A group of where operatives, put in parentheses; all must hold, or any one when AnyOf.
     /// </summary>
     public class IDOpNestCollection : IDOperative
     {
         private readonly DBOperativeCollection m_collection = new DBOperativeCollection();
 
         public DBOperativeCollection Collection { get { return m_collection; } }
+
+        internal bool AnyOf { get; set; }
     }
 
     /// <summary>
-    /// A where condition written as SQL text with its own parameters.
+    /// A where operative of a kind the module only tells apart; the builder cannot render it.
     /// </summary>
     public class IDOpSpecial : IDOperative
     {

@@ -1,10 +1,9 @@
 using System;
-using System.Collections;
-using System.Collections.Generic;
-using System.Web.SessionState;
+using System.Linq;
+using System.Reflection;
+using System.Runtime.ExceptionServices;
 using Welririx.Core;
 using Welririx.Core.AccessControl;
-using Welririx.Core.Business;
 using Welririx.UI.Web.Controls;
 
 namespace Welririx.UI.Web
@@ -21,27 +20,6 @@ namespace Welririx.UI.Web
     {
         None,
         All
-    }
-
-    /// <summary>
-    /// One request to an applet: the page, the source control, the applet instance and the
-    /// values the client posted, keyed by the controls' client IDs.
-    /// </summary>
-    public class VisualContext
-    {
-        public VisualContext(string sourceId, Controls.Page page, object parent, string appletId, string moniker, string data)
-        {
-            throw new NotImplementedException("[runtime]");
-        }
-
-        public string SourceID { get; private set; }
-        public Controls.Page Page { get; private set; }
-        public HttpSessionState Session { get { return Page.Session; } }
-        public string Data { get; private set; }
-        public string InstanceId { get; private set; }
-        public Moniker Moniker { get; private set; }
-        public IAccessUser CurrentUser { get { throw new NotImplementedException("[runtime]"); } }
-        public IDictionary ControlValues { get; private set; }
     }
 
     /// <summary>
@@ -73,100 +51,115 @@ namespace Welririx.UI.Web
     }
 
     /// <summary>
-    /// Business logic whose public methods (rules) the client calls by name.
+    /// Business logic whose public methods returning Result (rules) the client calls by name.
+    /// Instances live in the session under their instance id; the class is the moniker's name.
     /// </summary>
     public class Applet
     {
+        /// <summary>The request the applet serves.</summary>
+        protected internal VisualContext VContext { get; internal set; }
+
+        /// <summary>
+        /// A new instance of the context's moniker, kept in the session. Created during another
+        /// applet's request, it becomes that applet's child.
+        /// </summary>
         public static Result CreateApplet(out Applet applet, IAccessUser user, VisualContext context)
         {
-            throw new NotImplementedException("[runtime]");
+            VisualApplet parent = context.Page.CurrentApplet;
+            Result res = New(context, out applet);
+            if (res.HasFailed)
+                return res;
+            ChildVisualApplet child = applet as ChildVisualApplet;
+            if (child != null)
+                child.Opened(parent);
+            context.Session[context.InstanceId] = applet;
+            return res;
         }
 
+        /// <summary>
+        /// Runs the rule with these arguments; among overloads, the one the arguments' types fit.
+        /// </summary>
         public Result Execute(string method, params object[] args)
         {
-            throw new NotImplementedException("[runtime]");
+            MethodBase[] rules = GetType().GetMethods().Where(m => m.Name == method && m.ReturnType == typeof(Result)).ToArray<MethodBase>();
+            if (rules.Length == 0)
+                return new Result(32100, ResultSeverity.Error, "No rule " + method + " in " + GetType().Name);
+            object state;
+            MethodBase rule = Type.DefaultBinder.BindToMethod(BindingFlags.Public | BindingFlags.Instance, rules, ref args, null, null, null, out state);
+            try
+            {
+                return (Result)rule.Invoke(this, args);
+            }
+            catch (TargetInvocationException ex)
+            {
+                ExceptionDispatchInfo.Capture(ex.InnerException).Throw();
+                throw;
+            }
+        }
+
+        internal static Result New(VisualContext context, out Applet applet)
+        {
+            string name = context.Moniker.MonikerName;
+            Type type = AppDomain.CurrentDomain.GetAssemblies().Select(a => a.GetType(name))
+                .FirstOrDefault(t => t != null && typeof(Applet).IsAssignableFrom(t));
+            applet = type == null ? null : (Applet)Activator.CreateInstance(type);
+            if (applet == null)
+                return new Result(32101, ResultSeverity.Error, "No applet " + name);
+            applet.VContext = context;
+            return Result.Success;
         }
     }
 
+    /// <summary>
+    /// An applet with views: it answers a closing popup through SystemPopupClosed.
+    /// </summary>
     public class VisualApplet : Applet
     {
+        /// <summary>
+        /// The instance the context names, serving that context; a new one when the session
+        /// does not hold it.
+        /// </summary>
         public static Result GetAppletInstance(out VisualApplet applet, VisualContext context)
         {
-            throw new NotImplementedException("[runtime]");
+            applet = context.Session[context.InstanceId] as VisualApplet;
+            if (applet != null)
+            {
+                applet.VContext = context;
+                return Result.Success;
+            }
+            Applet created;
+            Result res = New(context, out created);
+            applet = created as VisualApplet;
+            return res;
         }
 
         public static Result OpenMessageBox(string title, string message, Controls.Page page)
         {
-            throw new NotImplementedException("[runtime]");
+            page.Commands.Add(new ClientCommand("message", "title", title, "text", message));
+            return Result.Success;
+        }
+
+        /// <summary>
+        /// The rule a closing popup calls with the selected value: puts it into the source control.
+        /// </summary>
+        public Result SystemPopupClosed(object value)
+        {
+            return VContext.Page.AddCommand(new CmdSetControlValue(VContext.SourceID, PostedValues.Text(value)));
+        }
+
+        /// <summary>Runs a rule, or the initial load when rule is null.</summary>
+        internal virtual Result Run(string rule, object[] args)
+        {
+            return rule == null ? Result.Success : Execute(rule, args);
         }
     }
 
     public class ContainedVisualApplet : VisualApplet
     {
+        /// <summary>Drops the components the applet holds; this module's applets hold none.</summary>
         public Result ResetComponents()
         {
-            throw new NotImplementedException("[runtime]");
+            return Result.Success;
         }
-    }
-
-    /// <summary>
-    /// An applet that shows views: pages it opens, swaps or closes, with its state kept per
-    /// instance in the session.
-    /// </summary>
-    public class ChildVisualApplet : VisualApplet
-    {
-        protected virtual bool ValidateComponentListExists { get { return false; } }
-        protected virtual void SaveStateSettings() { throw new NotImplementedException("[runtime]"); }
-        protected virtual Result RetrieveStateSettings() { throw new NotImplementedException("[runtime]"); }
-        public virtual Result InitView() { throw new NotImplementedException("[runtime]"); }
-        protected virtual Result ToWindowObjects(System.Web.UI.Control ctrl) { throw new NotImplementedException("[runtime]"); }
-        public virtual bool ShouldExecuteToWindow() { throw new NotImplementedException("[runtime]"); }
-        protected virtual bool GetCopyFlag(bool copyFlag) { throw new NotImplementedException("[runtime]"); }
-        protected virtual Result InitialLoad() { throw new NotImplementedException("[runtime]"); }
-        protected virtual void CleanUpStateSettings() { throw new NotImplementedException("[runtime]"); }
-        public virtual object GetReportParameter(string id) { throw new NotImplementedException("[runtime]"); }
-
-        protected object GetStateValue(string key) { throw new NotImplementedException("[runtime]"); }
-        protected void SaveStateValue(string key, object value) { throw new NotImplementedException("[runtime]"); }
-        protected void ClearStateValue(string key) { throw new NotImplementedException("[runtime]"); }
-
-        protected PageValidationMode PageValidationMode { get; set; }
-        protected VisualContext VContext { get; private set; }
-        protected VisualContext Context { get { return VContext; } }
-        protected IAccessUser CurrentUser { get { return VContext.CurrentUser; } }
-        protected Controls.Page Page { get { return VContext.Page; } }
-        protected System.Web.UI.Control FirstFocusControl { get; set; }
-        protected VisualDelegate ParentDelegate { get; set; }
-        protected IList<VisualDelegate> ChildDelegates { get { throw new NotImplementedException("[runtime]"); } }
-
-        protected Result SetViewPage(string url) { throw new NotImplementedException("[runtime]"); }
-        protected Result OpenModalWindow(string url, int width, int height, string title) { throw new NotImplementedException("[runtime]"); }
-        protected Result OpenWindow(string url, int width, int height) { throw new NotImplementedException("[runtime]"); }
-        protected Result SwapView(string uccId, string url, out CmdSwapView swap) { throw new NotImplementedException("[runtime]"); }
-        protected Result CloseModalView() { throw new NotImplementedException("[runtime]"); }
-        protected Result CloseModalView(GridState state) { throw new NotImplementedException("[runtime]"); }
-        protected Result CloseModalView(GridState state, string returnColumnId) { throw new NotImplementedException("[runtime]"); }
-        protected Result CloseView() { throw new NotImplementedException("[runtime]"); }
-        protected Result CloseView(GridState state) { throw new NotImplementedException("[runtime]"); }
-        protected Result CloseView(GridState state, string returnColumnId) { throw new NotImplementedException("[runtime]"); }
-        protected Result OpenMessageBox(string message) { throw new NotImplementedException("[runtime]"); }
-        protected Result DefaultClearRule() { throw new NotImplementedException("[runtime]"); }
-
-        protected System.Web.UI.Control FindControl(string id) { throw new NotImplementedException("[runtime]"); }
-        protected System.Web.UI.Control FindControlChild(Controls.Page page, string id) { throw new NotImplementedException("[runtime]"); }
-        protected Result InitiateAutoCompleteSetup(System.Web.UI.Control ctrl) { throw new NotImplementedException("[runtime]"); }
-        protected Result SetPageState() { throw new NotImplementedException("[runtime]"); }
-        protected Result ApplyPreferences() { throw new NotImplementedException("[runtime]"); }
-        protected Result SetControlAttribute(string controlId, string attribute, string value) { throw new NotImplementedException("[runtime]"); }
-        protected string GetDecoratedName(string name) { throw new NotImplementedException("[runtime]"); }
-        protected T GetControlValContaining<T>(string name) { throw new NotImplementedException("[runtime]"); }
-        protected object GetControlValue(string id) { throw new NotImplementedException("[runtime]"); }
-        protected Result SetControlValue(string id, object value) { throw new NotImplementedException("[runtime]"); }
-        protected Result GetCommonValue(string id, out string bind, out string moniker) { throw new NotImplementedException("[runtime]"); }
-        protected string LoadLocalString(string key) { throw new NotImplementedException("[runtime]"); }
-
-        protected Result CallChildApplet(VisualDelegate child, string method, params object[] args) { throw new NotImplementedException("[runtime]"); }
-        protected VisualDelegate FindChild(string moniker) { throw new NotImplementedException("[runtime]"); }
-        protected Result CreateComponent(string moniker, out IComponent component) { throw new NotImplementedException("[runtime]"); }
     }
 }

@@ -29,12 +29,36 @@ namespace Welririx.Core.Data.Operatives
             m_table = tableName;
         }
 
-        public CoreOperativeTemplateBuilder<T> AddEffectiveOnly() { throw new NotImplementedException("[data]"); }
+        /// <summary>Rows in effect now: effective by now and not expired.</summary>
+        public CoreOperativeTemplateBuilder<T> AddEffectiveOnly()
+        {
+            return AddEffectiveInclusion(null).AddExpireExclusion(null);
+        }
 
-        public CoreOperativeTemplateBuilder<T> AddEffectiveInclusion(string effDateCommonId) { throw new NotImplementedException("[data]"); }
+        /// <summary>Rows effective by now, on the column effDateCommonId or EffectiveDate.</summary>
+        public CoreOperativeTemplateBuilder<T> AddEffectiveInclusion(string effDateCommonId)
+        {
+            m_operatives.Add(new IDOperativeByCommonID(m_family, Bind(effDateCommonId, "EffectiveDate"),
+                ComparisonOperator.LessThanOrEqual, DateTime.Now));
+            return this;
+        }
 
-        public CoreOperativeTemplateBuilder<T> AddExpireExclusion(string expDateCommonId) { throw new NotImplementedException("[data]"); }
+        /// <summary>Rows without an expire date or expiring later than now.</summary>
+        public CoreOperativeTemplateBuilder<T> AddExpireExclusion(string expDateCommonId)
+        {
+            string bind = Bind(expDateCommonId, "ExpireDate");
+            IDOpNestCollection notExpired = new IDOpNestCollection { AnyOf = true };
+            notExpired.Collection.Add(new IDOperativeByCommonID(m_family, bind, ComparisonOperator.Equals, null));
+            notExpired.Collection.Add(new IDOperativeByCommonID(m_family, bind, ComparisonOperator.GreaterThan, DateTime.Now));
+            m_operatives.Add(notExpired);
+            return this;
+        }
 
         public DBOperativeCollection BuildOperatives() { return m_operatives; }
+
+        private string Bind(string commonId, string defaultCommonId)
+        {
+            return m_table + "." + (string.IsNullOrEmpty(commonId) ? defaultCommonId : commonId);
+        }
     }
 }

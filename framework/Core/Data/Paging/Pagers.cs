@@ -37,31 +37,62 @@ namespace Welririx.Core.Data.Paging
     }
 
     /// <summary>
-    /// A DataTable read page by page.
+    /// The rows of a query, all in one DataTable; the grid shows them a page at a time.
     /// </summary>
     public class DataTablePager : IPager
     {
+        private bool m_autoPage = true;
+
         public DataTablePager(DataTable table)
         {
             DataTable = table;
-            DefaultView = new DataViewPager(this);
+            DefaultView = new DataViewPager();
         }
 
         public DataTable DataTable { get; private set; }
 
         public DataViewPager DefaultView { get; private set; }
 
-        public int MaxRecords { get; set; }
+        public int MaxRecords { get; internal set; }
 
         public ICollection List { get { return DataTable.Rows; } }
 
+        /// <summary>The rows of a page: SysConfig.MaximumUnPagedLookups.</summary>
+        internal int PageSize { get { return ServerApplication.SysConfig.MaximumUnPagedLookups; } }
+
+        internal int PageIndex { get; private set; }
+
         public event EventHandler<PagerEventArgs> AfterPage;
 
-        public void AcceptChanges() { throw new NotImplementedException("[data]"); }
+        public void AcceptChanges()
+        {
+            DataTable.AcceptChanges();
+        }
 
-        public void DisableAutoPage() { throw new NotImplementedException("[data]"); }
+        /// <summary>Stops AfterPage until EnableAutoPage.</summary>
+        public void DisableAutoPage()
+        {
+            m_autoPage = false;
+        }
 
-        public void EnableAutoPage() { throw new NotImplementedException("[data]"); }
+        public void EnableAutoPage()
+        {
+            m_autoPage = true;
+        }
+
+        /// <summary>
+        /// Moves to a page and raises AfterPage on the table and on its default view.
+        /// </summary>
+        internal void MoveToPage(int pageIndex)
+        {
+            PageIndex = pageIndex;
+            if (!m_autoPage)
+                return;
+            PagerEventArgs e = new PagerEventArgs(this);
+            if (AfterPage != null)
+                AfterPage(this, e);
+            DefaultView.RaiseAfterPage(e);
+        }
     }
 
     /// <summary>
@@ -69,13 +100,16 @@ namespace Welririx.Core.Data.Paging
     /// </summary>
     public class DataViewPager
     {
-        private readonly DataTablePager m_table;
-
-        internal DataViewPager(DataTablePager table)
+        internal DataViewPager()
         {
-            m_table = table;
         }
 
         public event EventHandler<PagerEventArgs> AfterPage;
+
+        internal void RaiseAfterPage(PagerEventArgs e)
+        {
+            if (AfterPage != null)
+                AfterPage(this, e);
+        }
     }
 }
