@@ -1,7 +1,8 @@
 using System;
-using System.Configuration;
 using System.Data;
-using Npgsql;
+using System.IO;
+using System.Web;
+using System.Web.SessionState;
 using Welririx.Core;
 using Welririx.Core.AccessControl;
 using Welririx.Core.Business;
@@ -9,6 +10,7 @@ using Welririx.Core.CodeDefinitionAccess;
 using Welririx.Core.Configuration;
 using Welririx.Core.Security;
 using Welririx.MetaData;
+using Welririx.UI.Web;
 using Welririx.UI.Web.Controls;
 using Xunit;
 
@@ -25,11 +27,7 @@ namespace Welririx.Search.Tests
 
         private static void Sql(string sql)
         {
-            using (NpgsqlConnection connection = new NpgsqlConnection(ConfigurationManager.ConnectionStrings["Welririx"].ConnectionString))
-            {
-                connection.Open();
-                new NpgsqlCommand(sql, connection).ExecuteNonQuery();
-            }
+            ServerApplication.QueryDictionary(User.UsersDefaultProvider, sql);
         }
 
         private class Search : SearchApplet
@@ -38,6 +36,47 @@ namespace Welririx.Search.Tests
             {
                 return CheckForGridEnumerations(state, table);
             }
+        }
+
+        private static string Column(string id, string bind)
+        {
+            return "<COL id=\"" + id + "\" monk=\"Welririx.Resources." + bind.Split('.')[0] + "\" bind=\"" + bind + "\" type=\"String\"/>";
+        }
+
+        /// <summary>A grid rule of a search applet on a grid of two columns, as the client posts it; the answer.</summary>
+        private static string GridRule(string rule, string first, string second, string rows)
+        {
+            HttpSessionStateContainer session = new HttpSessionStateContainer("c", new SessionStateItemCollection(),
+                new HttpStaticObjectsCollection(), 20, true, HttpCookieMode.UseCookies, SessionStateMode.InProc, false);
+            Func<Page> request = () =>
+            {
+                Page page = WebHost.NewPage();
+                HttpContext.Current = new HttpContext(new HttpRequest("", "http://localhost/GenericSearch.aspx", ""), new HttpResponse(new StringWriter()));
+                SessionStateUtility.AddHttpSessionStateToContext(HttpContext.Current, session);
+                return page;
+            };
+            VisualContext context = new VisualContext("sGrid", request(), null, null, ParentApplet.Search, null);
+            Applet applet;
+            Applet.CreateApplet(out applet, null, context).Assert();
+            Page rulePage = request();
+            rulePage.Run(rule, "sGrid", context.InstanceId, ParentApplet.Search, "<DATA><COMP id=\"f\"><ITEM name=\"sGrid\" kind=\"grid\">"
+                + "<GRID bind=\"" + first.Split('.')[0] + "\" primary=\"PrimaryColumn\">" + Column("PrimaryColumn", first) + Column("Other", second)
+                + rows + "</GRID></ITEM></COMP></DATA>");
+            return rulePage.Answer();
+        }
+
+        [Fact]
+        public void GridRulesRefuseADuplicateAMissingForeignValueAndADeleteOfAReferencedRow()
+        {
+            Assert.Contains("A record with the value ENG already exists.",
+                GridRule("AddRecord", "Department.Code", "Department.Description", "<ROW kind=\"add\"><C>ENG</C><C>Other</C></ROW>"));
+            Assert.Contains("The value CXX is not a valid Department.",
+                GridRule("AddRecord", "Employee.EmployeeID", "Employee.Department.Code", "<ROW kind=\"add\"><C>999</C><C>CXX</C></ROW>"));
+            Assert.Contains("The record is still referenced by other records and cannot be deleted.",
+                GridRule("DeleteRecord", "Department.Code", "Department.Description", "<DEL>ENG</DEL>"));
+            IComponent department = New("Welririx.Resources.Department");
+            department.PrimaryKey = "ENG";
+            Assert.True(department.LoadByKey().IsSuccess);
         }
 
         [Fact]
@@ -95,26 +134,16 @@ namespace Welririx.Search.Tests
         }
 
         [Fact]
-        public void DuplicateKeyAndMissingForeignValueAreFound()
+        public void ForeignKeyIsSetByTheRelatedRowsCode()
         {
-            // a row with the key exists: the grid's add refuses it
-            IComponent department = New("Welririx.Resources.Department");
-            department.SetProperty("Code", "ENG");
-            Assert.Same(Result.Success, department.Load());
-
-            // the foreign value of a grid cell is checked on the related component
             IComponent employee = New("Welririx.Resources.Employee");
-            IComponent related = employee.GetProperty("Employee.Department") as IComponent;
-            Assert.NotNull(related);
+            Assert.Same(Result.NoDataFound, employee.SetProperty("Department.Code", "CXX"));
+            IComponent related = (IComponent)employee.GetProperty("Employee.Department");
+            Assert.Null(related.PrimaryKey);
             related.SetProperty("Code", "CXX");
             Assert.True(related.CheckInDatabase().HasFailed);
-            related.SetProperty("Code", "FIN");
-            Assert.True(related.CheckInDatabase().IsSuccess);
-
-            // a foreign key set by the related row's code, and read along the path
-            Assert.Same(Result.NoDataFound, employee.SetProperty("Department.Code", "CXX"));
-            Assert.Null(((IComponent)employee.GetProperty("Department")).PrimaryKey);
             Assert.Same(Result.Success, employee.SetProperty("Department.Code", "FIN"));
+            Assert.Equal("FIN", ((IComponent)employee.GetProperty("Department")).PrimaryKey);
             Assert.Equal("Finance", employee.GetProperty("Employee.Department.Description"));
             Assert.Equal(6010, employee.SetProperty("Employee.Nothing", "x").Code);
         }
@@ -130,20 +159,6 @@ namespace Welririx.Search.Tests
             Assert.Equal("Smyth", employee.GetProperty("Employee.Supervisor.Contact.Identity.LastName"));
             Assert.Equal(true, employee.GetProperty("Supervisor.IsManager"));
             Assert.Equal("ENG", ((IComponent)employee.GetProperty("Department")).PrimaryKey);
-        }
-
-        [Fact]
-        public void DeleteOfAReferencedRowIsRefusedWith6012()
-        {
-            IComponent comp = New("Welririx.Resources.Department");
-            comp.BeginTransaction();
-            comp.PrimaryKey = "ENG";
-            Assert.True(comp.LoadByKey().IsSuccess);
-            Result res = comp.Delete();
-            comp.RollBackTransaction();
-            Assert.True(res.HasFailed);
-            Assert.Equal(6012, res.Code);
-            Assert.True(comp.LoadByKey().IsSuccess);
         }
 
         [Fact]

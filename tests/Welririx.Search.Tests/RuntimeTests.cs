@@ -1,8 +1,9 @@
 using System;
+using System.Collections.Generic;
 using System.Configuration;
-using System.Reflection;
 using System.IO;
 using System.Linq;
+using System.Reflection;
 using System.Web;
 using System.Web.SessionState;
 using Welririx.Core;
@@ -51,13 +52,13 @@ namespace Welririx.Search.Tests
     /// <summary>A parent applet whose rule opens the search, as a page's applet does.</summary>
     public class ParentApplet : ChildVisualApplet
     {
+        internal const string Search = "Welririx.Search.SearchApplet";
+
         public Result OpenSearch()
         {
             Applet child;
             return Applet.CreateApplet(out child, CurrentUser, new VisualContext("ebDept", Page, null, null, Search, VContext.Data));
         }
-
-        internal const string Search = "Welririx.Search.SearchApplet";
     }
 
     /// <summary>
@@ -92,12 +93,17 @@ namespace Welririx.Search.Tests
         }
 
         /// <summary>A search applet created as a popup page creates it; returns its instance id.</summary>
-        private string NewSearch(string data = null)
+        private string NewSearch(out Applet applet, string data = null)
         {
             VisualContext context = new VisualContext("ebDept", Request("/GenericSystemSearch.aspx"), null, null, Search, data);
-            Applet applet;
             Assert.True(Applet.CreateApplet(out applet, null, context).IsSuccess);
             return context.InstanceId;
+        }
+
+        private string NewSearch()
+        {
+            Applet applet;
+            return NewSearch(out applet);
         }
 
         private string RuleCall(string rule, string source, string appletId, string moniker, string data)
@@ -122,8 +128,9 @@ namespace Welririx.Search.Tests
         [Fact]
         public void ReportParameterReadsTheControlByItsBind()
         {
-            string apid = NewSearch(Criteria);
-            SearchApplet search = (SearchApplet)Session[apid];
+            Applet applet;
+            NewSearch(out applet, Criteria);
+            SearchApplet search = (SearchApplet)applet;
 
             Assert.Equal("Smi%", search.GetReportParameter("Employee.LastName"));
             object[] range = (object[])search.GetReportParameter("Employee.HireDate");
@@ -150,7 +157,7 @@ namespace Welririx.Search.Tests
             Applet.CreateApplet(out applet, null, parent);
             Page page = Request("/Example.aspx");
             page.Run("OpenSearch", "btnDept", parent.InstanceId, parent.Moniker.MonikerName, null);
-            string child = Session.Keys.Cast<string>().Single(k => Session[k] is SearchApplet);
+            string child = ((IList<VisualDelegate>)Session[parent.InstanceId + ".wx.children"]).Single().AppletID;
 
             string json = RuleCall("SelectRecord", "sGrid", child, Search, "<DATA><COMP id=\"form1\">"
                 + "<ITEM name=\"sGrid\" kind=\"grid\"><GRID bind=\"Department\" primary=\"PrimaryColumn\">"
@@ -161,7 +168,7 @@ namespace Welririx.Search.Tests
             Assert.Equal("{\"commands\":[{\"cmd\":\"close\",\"commands\":[{\"cmd\":\"value\",\"id\":\"ebDept\",\"value\":\"Sales\"}],"
                 + "\"url\":\"/Example.aspx?apid=" + parent.InstanceId + "&monk=Welririx.Search.Tests.ParentApplet\"}]}", json);
             Assert.NotNull(Session[Page.PendingKey(parent.InstanceId)]);
-            Assert.Null(Session[child]);
+            Assert.Null(Session[child + ".wx.parent"]);
         }
 
         [Fact]

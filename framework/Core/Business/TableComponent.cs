@@ -226,17 +226,10 @@ namespace Welririx.Core.Business
         private static object ToColumnType(SchemaColumn column, object value)
         {
             if (value is bool) return (bool)value ? "Y" : "N";
-            if (value == null || value is DBNull) return null;
-            switch (column.DbType)
-            {
-                case DbType.Int16:
-                case DbType.Int32: return value.ToString().Length == 0 ? null : (object)Convert.ToInt32(value);
-                case DbType.Date:
-                case DbType.DateTime: return value.ToString().Length == 0 ? null : (object)Convert.ToDateTime(value);
-                case DbType.Decimal:
-                case DbType.Currency: return value.ToString().Length == 0 ? null : (object)Convert.ToDecimal(value);
-                default: return value.ToString();
-            }
+            Type type = column.DbType == DbType.Int32 ? typeof(int) : column.DbType == DbType.Decimal ? typeof(decimal)
+                : column.DbType == DbType.Date || column.DbType == DbType.DateTime ? typeof(DateTime) : typeof(string);
+            if (value == null || value is DBNull || type != typeof(string) && value.ToString().Length == 0) return null;
+            return Convert.ChangeType(value, type);
         }
 
         private string Parameter(string name, List<NpgsqlParameter> parameters)

@@ -31,8 +31,7 @@ namespace Welririx.Core.Configuration
                     List<object[]> rows = ServerApplication.QueryDictionary(new CDBProvider(),
                         "SELECT name, code FROM dd_enumeration WHERE moniker = @p0 AND bind = @p1", moniker, bind);
                     if (rows.Count == 0) return new Result(6014, ResultSeverity.Error, "No enumeration for " + bind + " of " + moniker);
-                    int number;
-                    bool isChar = rows.Any(row => !int.TryParse((string)row[1], out number));
+                    bool isChar = rows.Any(row => !int.TryParse((string)row[1], out _));
                     EnumBuilder builder = s_module.DefineEnum(name, TypeAttributes.Public, typeof(int));
                     foreach (object[] row in rows)
                         builder.DefineLiteral((string)row[0], isChar ? ((string)row[1])[0] : int.Parse((string)row[1]));

@@ -52,27 +52,24 @@ namespace Welririx.UI.Web
 
     /// <summary>
     /// Business logic whose public methods returning Result (rules) the client calls by name.
-    /// Instances live in the session under their instance id; the class is the moniker's name.
+    /// An instance is its id and its state in the session; the class is the moniker's name.
     /// </summary>
     public class Applet
     {
         /// <summary>The request the applet serves.</summary>
-        protected internal VisualContext VContext { get; internal set; }
+        protected internal VisualContext VContext { get; private set; }
 
         /// <summary>
-        /// A new instance of the context's moniker, kept in the session. Created during another
-        /// applet's request, it becomes that applet's child.
+        /// A new instance of the context's moniker. Created during another applet's request, it
+        /// becomes that applet's child.
         /// </summary>
         public static Result CreateApplet(out Applet applet, IAccessUser user, VisualContext context)
         {
             VisualApplet parent = context.Page.CurrentApplet;
             Result res = New(context, out applet);
-            if (res.HasFailed)
-                return res;
             ChildVisualApplet child = applet as ChildVisualApplet;
             if (child != null)
                 child.Opened(parent);
-            context.Session[context.InstanceId] = applet;
             return res;
         }
 
@@ -81,14 +78,22 @@ namespace Welririx.UI.Web
         /// </summary>
         public Result Execute(string method, params object[] args)
         {
-            MethodBase[] rules = GetType().GetMethods().Where(m => m.Name == method && m.ReturnType == typeof(Result)).ToArray<MethodBase>();
+            return Run(method, args);
+        }
+
+        /// <summary>Runs a rule; rule null is the initial load, which a plain applet has not.</summary>
+        internal virtual Result Run(string rule, object[] args)
+        {
+            if (rule == null)
+                return Result.Success;
+            MethodBase[] rules = GetType().GetMethods().Where(m => m.Name == rule && m.ReturnType == typeof(Result)).ToArray<MethodBase>();
             if (rules.Length == 0)
-                return new Result(32100, ResultSeverity.Error, "No rule " + method + " in " + GetType().Name);
+                return new Result(32100, ResultSeverity.Error, "No rule " + rule + " in " + GetType().Name);
             object state;
-            MethodBase rule = Type.DefaultBinder.BindToMethod(BindingFlags.Public | BindingFlags.Instance, rules, ref args, null, null, null, out state);
+            MethodBase method = Type.DefaultBinder.BindToMethod(BindingFlags.Public | BindingFlags.Instance, rules, ref args, null, null, null, out state);
             try
             {
-                return (Result)rule.Invoke(this, args);
+                return (Result)method.Invoke(this, args);
             }
             catch (TargetInvocationException ex)
             {
@@ -97,10 +102,14 @@ namespace Welririx.UI.Web
             }
         }
 
+        /// <summary>
+        /// A new object of the moniker's class serving the context (the framework's VisualApplet
+        /// for no moniker: a plain page). Each request gets its own; the state is in the session.
+        /// </summary>
         internal static Result New(VisualContext context, out Applet applet)
         {
             string name = context.Moniker.MonikerName;
-            Type type = AppDomain.CurrentDomain.GetAssemblies().Select(a => a.GetType(name))
+            Type type = string.IsNullOrEmpty(name) ? typeof(VisualApplet) : AppDomain.CurrentDomain.GetAssemblies().Select(a => a.GetType(name))
                 .FirstOrDefault(t => t != null && typeof(Applet).IsAssignableFrom(t));
             applet = type == null ? null : (Applet)Activator.CreateInstance(type);
             if (applet == null)
@@ -115,18 +124,9 @@ namespace Welririx.UI.Web
     /// </summary>
     public class VisualApplet : Applet
     {
-        /// <summary>
-        /// The instance the context names, serving that context; a new one when the session
-        /// does not hold it.
-        /// </summary>
+        /// <summary>The instance the context names, serving that context.</summary>
         public static Result GetAppletInstance(out VisualApplet applet, VisualContext context)
         {
-            applet = context.Session[context.InstanceId] as VisualApplet;
-            if (applet != null)
-            {
-                applet.VContext = context;
-                return Result.Success;
-            }
             Applet created;
             Result res = New(context, out created);
             applet = created as VisualApplet;
@@ -145,12 +145,6 @@ namespace Welririx.UI.Web
         public Result SystemPopupClosed(object value)
         {
             return VContext.Page.AddCommand(new CmdSetControlValue(VContext.SourceID, PostedValues.Text(value)));
-        }
-
-        /// <summary>Runs a rule, or the initial load when rule is null.</summary>
-        internal virtual Result Run(string rule, object[] args)
-        {
-            return rule == null ? Result.Success : Execute(rule, args);
         }
     }
 

@@ -60,14 +60,13 @@ namespace Welririx.UI.Web
             return Result.Success;
         }
 
-        /// <summary>Forgets the instance and its state, when its view closes.</summary>
+        /// <summary>Forgets the instance's state, when its view closes.</summary>
         protected virtual void CleanUpStateSettings()
         {
             HttpSessionState session = VContext.Session;
             string prefix = VContext.InstanceId + ".";
             foreach (string key in session.Keys.Cast<string>().Where(k => k.StartsWith(prefix)).ToList())
                 session.Remove(key);
-            session.Remove(VContext.InstanceId);
         }
 
         public virtual object GetReportParameter(string id)
@@ -140,6 +139,7 @@ namespace Welririx.UI.Web
         protected Result SwapView(string uccId, string url, out CmdSwapView swap)
         {
             Control view = Page.LoadControl(Fix(url));
+            view.ID = uccId;
             Page.Form.Controls.Add(view);
             swap = new CmdSwapView(uccId, view);
             Page.Commands.Add(swap);
@@ -308,12 +308,12 @@ namespace Welririx.UI.Web
             return component == null ? new Result(32102, ResultSeverity.Error, "No component " + moniker) : Result.Success;
         }
 
+        /// <summary>A rule or the initial load, between reading and saving the state.</summary>
         internal override Result Run(string rule, object[] args)
         {
             Result res = RetrieveStateSettings();
-            if (res.HasFailed)
-                return res;
-            res = rule == null ? InitialLoad() : Execute(rule, args);
+            if (res.IsSuccess)
+                res = rule == null ? InitialLoad() : base.Run(rule, args);
             if (!m_closed)
                 SaveStateSettings();
             return res;
