@@ -33,7 +33,7 @@ setup_database() {
         su postgres -c "$q \"CREATE ROLE welririx LOGIN PASSWORD 'welririx'\""
     su postgres -c "$q \"SELECT 1 FROM pg_database WHERE datname = 'welririx'\"" | grep -q 1 ||
         su postgres -c "$q \"CREATE DATABASE welririx OWNER welririx\""
-    PGPASSWORD=welririx psql -q -v ON_ERROR_STOP=1 -h 127.0.0.1 -U welririx -d welririx \
+    PGOPTIONS='-c client_min_messages=warning' PGPASSWORD=welririx psql -q -v ON_ERROR_STOP=1 -h 127.0.0.1 -U welririx -d welririx \
         -f db/schema.sql -f db/seed.sql >/dev/null
 }
 
@@ -70,12 +70,12 @@ case "${1:-}" in
         nohup /usr/bin/fastcgi-mono-server4 /applications=/:"$ROOT/web" /socket=tcp:127.0.0.1:9000 \
             >"$RUN/fastcgi.log" 2>&1 &
         echo $! >"$RUN/fastcgi.pid"
-        mkdir -p "$RUN/nginx"
+        mkdir -p "$RUN/nginx/tmp"
         /usr/sbin/nginx -p "$RUN/nginx" -c "$ROOT/web/nginx.conf" -g "pid $RUN/nginx.pid;"
-        for i in $(seq 60); do curl -s -o /dev/null 127.0.0.1:8080/ && break; sleep 1; done
+        for i in $(seq 90); do curl -sf -o /dev/null 127.0.0.1:8080/Example.aspx && break; sleep 1; done
         echo "Example:               http://127.0.0.1:8080/Example.aspx"
         echo "Generic search:        http://127.0.0.1:8080/GenericSearch.aspx"
-        echo "Custom search:         http://127.0.0.1:8080/CustomSearch.aspx?Path=EmployeeSearch.ascx&Title=Employees"
+        echo "Custom search:         http://127.0.0.1:8080/CustomSearch.aspx?Path=Controls/EmployeeSearch.ascx&Title=Employee%20Search"
         echo "System search popup:   http://127.0.0.1:8080/GenericSystemSearch.aspx?cFam=Resources&cTable=Department&cBind=Department.Code"
         echo "Stop with: ./run.sh stop" ;;
     stop)

@@ -20,8 +20,9 @@ var wx = (function () {
         return el;
     }
 
-    function applet() {
-        var f = form(), q = new URLSearchParams(location.search);
+    // The applet of a control: the nearest swapped view's, else the form's.
+    function applet(el) {
+        var f = (el && el.closest('[data-apid]')) || form(), q = new URLSearchParams(location.search);
         return {
             apid: (f && f.getAttribute('data-apid')) || q.get('apid') || options.apid || '',
             monk: (f && f.getAttribute('data-monk')) || q.get('monk') || options.monk || ''
@@ -74,7 +75,7 @@ var wx = (function () {
 
     // Posts a rule to this page with the values of every control; source is the control's id.
     function post(rule, source) {
-        var a = applet(), r = new XMLHttpRequest(),
+        var a = applet(document.getElementById(source)), r = new XMLHttpRequest(),
             body = '__rule=' + enc(rule) + '&__sorc=' + enc(source) + '&__apid=' + enc(a.apid) + '&__monk=' + enc(a.monk) + '&__data=' + enc(values());
         each(document.querySelectorAll('[data-kind=grid]'), function (g) { g.added = g.updated = g.deleted = null; });
         r.open('POST', location.href);
@@ -97,7 +98,12 @@ var wx = (function () {
             else if (c.cmd === 'attr' && el) el.setAttribute(c.name, c.value);
             else if (c.cmd === 'focus' && el) el.focus();
             else if (c.cmd === 'grid' && el) load(el, c.state);
-            else if (c.cmd === 'swap' && el) { el.innerHTML = c.html; bind(el); }
+            else if (c.cmd === 'swap' && el) {
+                el.innerHTML = c.html;
+                el.setAttribute('data-apid', c.apid);
+                el.setAttribute('data-monk', c.monk);
+                bind(el);
+            }
             else if (c.cmd === 'open') window.open(c.url, '_blank', 'width=' + c.width + ',height=' + c.height);
             else if (c.cmd === 'go') location.href = c.url;
             else if (c.cmd === 'close') {
@@ -202,7 +208,7 @@ var wx = (function () {
 
     // The system search of a foreign key, with the box's value and this page's applet.
     function popup(b) {
-        var box = document.getElementById(data(b, 'for')), a = applet();
+        var box = document.getElementById(data(b, 'for')), a = applet(b);
         window.open(data(b, 'popup') + '&cVal=' + enc(box.value) + '&prap=' + enc(a.apid) + '&parm=' + enc(a.monk), '_blank', 'width=600,height=450');
     }
 

@@ -134,14 +134,19 @@ namespace Welririx.UI.Web
 
         /// <summary>
         /// Loads the control at url into the page, for the caller to fill; its HTML replaces the
-        /// element uccId when the commands are sent.
+        /// element uccId when the commands are sent, and the element then calls this applet.
         /// </summary>
         protected Result SwapView(string uccId, string url, out CmdSwapView swap)
         {
             Control view = Page.LoadControl(Fix(url));
             view.ID = uccId;
+            // The view's controls keep their own IDs as client IDs, as the applet looks them up.
+            view.ClientIDMode = ClientIDMode.Static;
             Page.Form.Controls.Add(view);
             swap = new CmdSwapView(uccId, view);
+            // Rules called from inside the view go to this applet.
+            swap.Fields["apid"] = VContext.InstanceId;
+            swap.Fields["monk"] = VContext.Moniker.MonikerName;
             Page.Commands.Add(swap);
             return Result.Success;
         }

@@ -86,7 +86,8 @@ namespace Welririx.UI.Web.Controls
         public IList<CmdSetControlValue> SetInitialValue(IDOperativeByCommonID op) { return Html.Initial(this, Parent is SearchRange ? null : Bind, op); }
 
         /// <summary>
-        /// Renders even when not visible, as a hidden input, so that its value is posted.
+        /// Renders even when not visible, as a hidden input, so that its value is posted; a user
+        /// cannot clear it, so Clear keeps it.
         /// </summary>
         public override void RenderControl(HtmlTextWriter writer)
         {
@@ -95,7 +96,7 @@ namespace Welririx.UI.Web.Controls
 
         protected override void Render(HtmlTextWriter w)
         {
-            string input = Html.Value(this, "edit", Moniker, Bind) + Html.A("data-fmt", FormatType) + Html.A("data-keep", DontClear ? "1" : null) + Html.A("value", Text);
+            string input = Html.Value(this, "edit", Moniker, Bind) + Html.A("data-fmt", FormatType) + Html.A("data-keep", DontClear || !Visible ? "1" : null) + Html.A("value", Text);
             if (!Visible)
             {
                 w.Write("<input type=\"hidden\"" + input + ">");
