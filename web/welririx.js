@@ -191,7 +191,11 @@ var wx = (function () {
                 s.sort = [id];
                 post('PerformSearch', g.id);
             }
-            else if (tr) { g.sel = +tr.getAttribute('data-row'); draw(g); }
+            else if (tr) {
+                // Marks the row without drawing the grid again, so that a double-click stays on it.
+                g.sel = +tr.getAttribute('data-row');
+                each(g.querySelectorAll('tr[data-row]'), function (r) { r.style.background = r === tr ? '#cde' : ''; });
+            }
         };
         g.ondblclick = function (e) {
             var tr = e.target.closest('tr[data-row]');

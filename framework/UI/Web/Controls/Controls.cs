@@ -527,12 +527,12 @@ namespace Welririx.UI.Web.Controls
         }
 
         /// <summary>
-        /// The style: its entries (numbers in pixels), absolute when placed by LEFT or TOP, and
-        /// the width and height.
+        /// The style: on one line, its entries (numbers in pixels), absolute when placed by LEFT
+        /// or TOP, and the width and height.
         /// </summary>
         internal static string Css(WebControl c)
         {
-            StringBuilder css = new StringBuilder();
+            StringBuilder css = new StringBuilder("white-space:nowrap;");
             double number;
             foreach (string key in c.Style.Keys)
             {
