@@ -74,9 +74,8 @@ case "${1:-}" in
         /usr/sbin/nginx -p "$RUN/nginx" -c "$ROOT/web/nginx.conf" -g "pid $RUN/nginx.pid;"
         for i in $(seq 90); do curl -sf -o /dev/null 127.0.0.1:8080/Example.aspx && break; sleep 1; done
         echo "Example:               http://127.0.0.1:8080/Example.aspx"
-        echo "Generic search:        http://127.0.0.1:8080/GenericSearch.aspx"
-        echo "Custom search:         http://127.0.0.1:8080/CustomSearch.aspx?Path=Controls/EmployeeSearch.ascx&Title=Employee%20Search"
-        echo "System search popup:   http://127.0.0.1:8080/GenericSystemSearch.aspx?cFam=Resources&cTable=Department&cBind=Department.Code"
+        echo "System search popup:   http://127.0.0.1:8080/GenericSystemSearch.aspx?monk=Welririx.Search.SearchApplet&cFam=Resources&cTable=Department&cBind=Employee.Department.Code&cVal=ENG"
+        echo "(the example opens GenericSearch.aspx, CustomSearch.aspx and GlobalCodeDefinition.ascx through its applet)"
         echo "Stop with: ./run.sh stop" ;;
     stop)
         for f in nginx fastcgi; do

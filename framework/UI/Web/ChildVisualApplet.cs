@@ -389,12 +389,11 @@ namespace Welririx.UI.Web
             return (q < 0 ? url : url.Substring(0, q)) + "?" + ViewQuery(q < 0 ? "" : url.Substring(q), VContext);
         }
 
+        /// <summary>The query as written (the search reads its path from it), with apid and monk at its end.</summary>
         private static string ViewQuery(string query, VisualContext context)
         {
-            var values = HttpUtility.ParseQueryString(query);
-            values["apid"] = context.InstanceId;
-            values["monk"] = context.Moniker.MonikerName;
-            return values.ToString();
+            string kept = string.Join("&", query.TrimStart('?').Split('&').Where(p => p.Length > 0 && !p.StartsWith("apid=") && !p.StartsWith("monk=")));
+            return (kept.Length > 0 ? kept + "&" : "") + "apid=" + context.InstanceId + "&monk=" + context.Moniker.MonikerName;
         }
 
         /// <summary>An application path of "/" gives "//page": keep one slash.</summary>

@@ -185,7 +185,8 @@ namespace Welririx.UI.Web.Controls
         public Unit LabelOffset { get; set; }
         public DropDownItemCollection Items { get { return m_items; } }
         public DropDownItem NoneValue { get; set; }
-        public int SelectedIndex { get; set; }
+        /// <summary>The item shown selected; -1 (the default) shows an empty choice first.</summary>
+        public int SelectedIndex { get; set; } = -1;
 
         /// <summary>
         /// Adds an item per name of the enumeration of ListBindEnum, valued by its code: the
@@ -213,6 +214,8 @@ namespace Welririx.UI.Web.Controls
             double offset = LabelOffset.IsEmpty ? 0 : LabelOffset.Value;
             w.Write("<span" + Html.A("style", Html.Css(this)) + ">" + Html.Label(ClientID, LabelText, offset) + "<select" + Html.Value(this, "combo", Moniker, Bind)
                 + Html.A("style", Width.IsEmpty ? null : "width:" + (Width.Value - offset) + "px") + ">");
+            if (SelectedIndex < 0)
+                w.Write("<option value=\"\" selected></option>");
             for (int i = 0; i < Items.Count; i++)
                 w.Write("<option value=\"" + HttpUtility.HtmlAttributeEncode(Items[i].Value) + "\"" + (i == SelectedIndex ? " selected" : "") + ">" + HttpUtility.HtmlEncode(Items[i].Text) + "</option>");
             w.Write("</select></span>");
@@ -224,26 +227,28 @@ namespace Welririx.UI.Web.Controls
     /// </summary>
     public class SearchRangeItemCollection : IEnumerable
     {
-        private readonly ControlCollection m_controls;
+        private readonly List<EditBox> m_boxes;
 
+        /// <summary>The range's edit boxes among its children (markup adds text between them).</summary>
         internal SearchRangeItemCollection(ControlCollection controls)
         {
-            m_controls = controls;
+            m_boxes = controls.OfType<EditBox>().ToList();
         }
 
-        public int Count { get { return m_controls.Count; } }
+        public int Count { get { return m_boxes.Count; } }
 
-        public EditBox this[int index] { get { return (EditBox)m_controls[index]; } }
+        public EditBox this[int index] { get { return m_boxes[index]; } }
 
         public IEnumerator GetEnumerator()
         {
-            return m_controls.GetEnumerator();
+            return m_boxes.GetEnumerator();
         }
     }
 
     /// <summary>
     /// A range criterion: two edit boxes, each with its comparison operator.
     /// </summary>
+    [ParseChildren(false)]
     public class SearchRange : WebControl, ISearchableControl
     {
         public string SearchPrefix { get { return "SearchRange_"; } }
@@ -410,6 +415,7 @@ namespace Welririx.UI.Web.Controls
     /// A grid of rows, with its columns and the state the client posts back. The client draws
     /// it again from the state it carries.
     /// </summary>
+    [ParseChildren(false)]
     public class Grid : WebControl
     {
         private const int PageRows = 20;
