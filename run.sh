@@ -1,7 +1,7 @@
 #!/usr/bin/env bash
 # The project's commands:  ./run.sh test | start | stop
-#   test   installs what is missing, sets up the database, builds, runs every test and prints
-#          "N passed, N failed" last
+#   test   installs what is missing, sets up the database, builds, starts the site, runs every
+#          test, stops the site and prints "N passed, N failed" last
 #   start  installs what is missing, sets up the database, builds, starts fastcgi-mono-server4
 #          and nginx on 127.0.0.1:8080 and prints the URLs
 #   stop   ends exactly the servers that start started
@@ -19,6 +19,7 @@ install_missing() {
     [ -x /usr/sbin/nginx ] || need+=(nginx-light)
     [ -x /usr/lib/postgresql/15/bin/postgres ] || need+=(postgresql-15)
     command -v psql >/dev/null || need+=(postgresql-client-15)
+    command -v curl >/dev/null || need+=(curl)
     if [ ${#need[@]} -gt 0 ]; then
         apt-get update -qq
         DEBIAN_FRONTEND=noninteractive apt-get install -y -qq "${need[@]}" >/dev/null
@@ -59,29 +60,38 @@ PY
     return $rc
 }
 
+start_site() {
+    mkdir -p "$RUN/nginx/tmp"
+    stop_site
+    export MONO_IOMAP=all
+    nohup /usr/bin/fastcgi-mono-server4 /applications=/:"$ROOT/web" /socket=tcp:127.0.0.1:9000 \
+        >"$RUN/fastcgi.log" 2>&1 &
+    echo $! >"$RUN/fastcgi.pid"
+    /usr/sbin/nginx -p "$RUN/nginx" -c "$ROOT/web/nginx.conf" -g "pid $RUN/nginx.pid;"
+    for i in $(seq 90); do curl -sf -o /dev/null 127.0.0.1:8080/Example.aspx && break; sleep 1; done
+}
+
+stop_site() {
+    for f in nginx fastcgi; do
+        [ -f "$RUN/$f.pid" ] && kill "$(cat "$RUN/$f.pid")" 2>/dev/null || true
+        rm -f "$RUN/$f.pid"
+    done
+}
+
 case "${1:-}" in
     test)
-        install_missing; setup_database; build; run_tests ;;
+        # the page tests send requests to the site on 127.0.0.1:8080
+        install_missing; setup_database; build; start_site
+        trap stop_site EXIT
+        run_tests ;;
     start)
-        install_missing; setup_database; build
-        mkdir -p "$RUN"
-        "$0" stop >/dev/null 2>&1 || true
-        export MONO_IOMAP=all
-        nohup /usr/bin/fastcgi-mono-server4 /applications=/:"$ROOT/web" /socket=tcp:127.0.0.1:9000 \
-            >"$RUN/fastcgi.log" 2>&1 &
-        echo $! >"$RUN/fastcgi.pid"
-        mkdir -p "$RUN/nginx/tmp"
-        /usr/sbin/nginx -p "$RUN/nginx" -c "$ROOT/web/nginx.conf" -g "pid $RUN/nginx.pid;"
-        for i in $(seq 90); do curl -sf -o /dev/null 127.0.0.1:8080/Example.aspx && break; sleep 1; done
+        install_missing; setup_database; build; start_site
         echo "Example:               http://127.0.0.1:8080/Example.aspx"
         echo "System search popup:   http://127.0.0.1:8080/GenericSystemSearch.aspx?monk=Welririx.Search.SearchApplet&cFam=Resources&cTable=Department&cBind=Employee.Department.Code&cVal=ENG"
         echo "(the example opens GenericSearch.aspx, CustomSearch.aspx and GlobalCodeDefinition.ascx through its applet)"
         echo "Stop with: ./run.sh stop" ;;
     stop)
-        for f in nginx fastcgi; do
-            [ -f "$RUN/$f.pid" ] && kill "$(cat "$RUN/$f.pid")" 2>/dev/null || true
-            rm -f "$RUN/$f.pid"
-        done ;;
+        stop_site ;;
     *)
         echo "usage: $0 test|start|stop" >&2; exit 2 ;;
 esac

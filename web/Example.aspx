@@ -16,7 +16,7 @@
         LabelText="Employee key" Width="260" style="position:absolute;left:10px;top:120px" />
     <button type="button" id="btnCustom" data-type="Rule" data-rule="CustomSearch" style="position:absolute;left:290px;top:120px">Custom search (popup)</button>
     <button type="button" id="btnCustomWindow" data-type="Rule" data-rule="CustomSearchWindow" style="position:absolute;left:460px;top:120px">Custom search (window)</button>
-    <button type="button" id="btnCustomOptions" data-type="Rule" data-rule="CustomSearchOptions" style="position:absolute;left:290px;top:150px">Custom search (multi-select, expired too)</button>
+    <button type="button" id="btnCustomOptions" data-type="Rule" data-rule="CustomSearchOptions" style="position:absolute;left:290px;top:150px">Custom search (multi-select, current only)</button>
     <button type="button" id="btnCodes" data-type="Rule" data-rule="ShowCodes" style="position:absolute;left:10px;top:185px">Department codes below</button>
     <div id="codeView" style="position:absolute;left:10px;top:220px;width:640px;height:420px"></div>
 </form>

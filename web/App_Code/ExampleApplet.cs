@@ -23,10 +23,10 @@ namespace Welririx.Example
         /// <summary>J3: the custom search in a window of its own.</summary>
         public Result CustomSearchWindow() { return Open("txtEmployeeKey", false, true, Search); }
 
-        /// <summary>J3: the custom search with several rows selectable and expired employees included.</summary>
+        /// <summary>J3: the custom search with several rows selectable and expired employees left out.</summary>
         public Result CustomSearchOptions()
         {
-            return Open("txtEmployeeKey", true, true, Search, true, true, "Welririx.Resources", "Employee.ExpireDate");
+            return Open("txtEmployeeKey", true, true, Search, true, false, "Welririx.Resources", "Employee.ExpireDate");
         }
 
         /// <summary>J9: the department codes in the view codeView of this page.</summary>
