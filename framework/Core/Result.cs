@@ -49,7 +49,6 @@ namespace Welririx.Core
         public Result(object sender, long code, ResultSeverity severity, string message)
             : this(code, severity, message, null)
         {
-            Sender = sender;
         }
 
         public static Result Success { get { return s_success; } }
@@ -58,13 +57,9 @@ namespace Welririx.Core
 
         public long Code { get; private set; }
 
-        public ResultSeverity Severity { get { return m_severity; } }
-
         public string Message { get; private set; }
 
         public Exception InnerException { get; private set; }
-
-        public object Sender { get; private set; }
 
         public bool HasFailed { get { return m_severity != 0; } }
 

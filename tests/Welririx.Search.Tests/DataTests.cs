@@ -338,5 +338,20 @@ namespace Welririx.Search.Tests
             schema.GetTableByQualifiedPath(productFamily, ref table).Assert();
             Assert.Equal("res_department", table.Name);
         }
+            [Fact]
+        public void SearchServiceRefusesAnUnknownRangeOperatorAndAnUndatedDate()
+        {
+            Func<string, string, RequestContext> request = (from, text) => new RequestContext
+            {
+                Provider = Provider,
+                GridState = Grid("Employee.EmployeeNumber"),
+                VisualContext = new VisualContext(null, null, null, null, "Welririx.Search.SearchApplet",
+                    "<DATA><COMP id=\"f\"><ITEM name=\"f_SearchRange_Hired\" kind=\"range\" from=\"" + from + "\" to=\"&lt;\">"
+                    + "<BOX name=\"f_From\" monk=\"Welririx.Resources.Employee\" dest=\"HireDate\" fmt=\"Date\">" + text + "</BOX>"
+                    + "<BOX name=\"f_To\" monk=\"Welririx.Resources.Employee\" dest=\"HireDate\" fmt=\"Date\"></BOX></ITEM></COMP></DATA>")
+            };
+            Assert.Throws<ArgumentException>(() => SearchUIService.CreateSearchOperatives(request("=&gt;", "2020-01-01")));
+            Assert.Throws<InvalidCastException>(() => SearchUIService.CreateSearchOperatives(request("&gt;", "soon")));
+        }
     }
 }

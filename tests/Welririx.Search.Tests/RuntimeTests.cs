@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Data;
 using System.Configuration;
 using System.IO;
 using System.Linq;
@@ -7,6 +8,9 @@ using System.Reflection;
 using System.Web;
 using System.Web.SessionState;
 using Welririx.Core;
+using Welririx.Core.Business;
+using Welririx.Core.Data.Paging;
+using Welririx.Core.Security;
 using Welririx.UI.Web;
 using Welririx.UI.Web.Controls;
 using Xunit;
@@ -36,6 +40,8 @@ namespace Welririx.Search.Tests
     {
         static WebHost()
         {
+            // ASP.NET loads the bin folder's assemblies first: applets are found among them.
+            typeof(SearchApplet).Assembly.GetName();
             new System.Web.UI.Page();
             typeof(ConfigurationManager).GetField("configSystem", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null,
                 Activator.CreateInstance(typeof(ConfigurationManager).Assembly.GetType("System.Configuration.ClientConfigurationSystem"), true));
@@ -177,6 +183,44 @@ namespace Welririx.Search.Tests
             Assert.Equal("{\"commands\":[{\"cmd\":\"message\",\"title\":null,\"text\":\"No rule NoSuchRule in SearchApplet\"}]}",
                 RuleCall("NoSuchRule", "b", NewSearch(), Search, null));
             Assert.Contains("\"cmd\":\"message\"", RuleCall("SelectRecord", "b", NewSearch(), Search, "<DATA><COMP><ITEM"));
+        }
+            [Fact]
+        public void PopulateSearchGridFromMapShowsTheListedComponents()
+        {
+            ComponentList list = new ComponentList();
+            foreach (int key in new[] { 2, 5 })
+            {
+                IComponent employee = ServerApplication.NewComponent("Welririx.Resources.Employee", UserSecurityService.CurrentUser);
+                employee.PrimaryKey = key;
+                employee.LoadByKey().Assert();
+                list.Add(key, employee);
+            }
+            VisualContext context = new VisualContext(null, Request("/GenericSearch.aspx"), null, NewSearch(), Search, "<DATA><COMP id=\"form1\">"
+                + "<ITEM name=\"searchEditBoxGridName\" kind=\"edit\">sGrid</ITEM><ITEM name=\"sGrid\" kind=\"grid\"><GRID primary=\"Id\">"
+                + "<COL id=\"Id\" monk=\"Welririx.Resources.Employee\" bind=\"Employee.EmployeeID\" type=\"Integer\"/>"
+                + "<COL id=\"Number\" monk=\"Welririx.Resources.Employee\" bind=\"Employee.EmployeeNumber\" type=\"String\"/></GRID></ITEM></COMP></DATA>");
+            VisualApplet applet;
+            VisualApplet.GetAppletInstance(out applet, context).Assert();
+
+            applet.Execute("PopulateSearchGridFromMap", list).Assert();
+
+            GridState grid = (GridState)context.ControlValues["sGrid"];
+            Assert.Equal(new object[] { "E002", "E005" }, grid.Rows.Select(r => r.Cells[1].Value).OrderBy(v => v).ToArray());
+        }
+
+        [Fact]
+        public void AssertRecordCountStopsACappedSearchWithTooManyRows()
+        {
+            DataTable table = new DataTable();
+            table.Columns.Add("Code");
+            for (int i = 0; i < ServerApplication.SysConfig.MaximumUnPagedLookups; i++)
+                table.Rows.Add("C" + i);
+            DataTablePager pager = new DataTablePager(table) { MaxRecords = ServerApplication.SysConfig.MaximumUnPagedLookups };
+
+            Result res = SearchApplet.AssertRecordCount(pager);
+            Assert.Equal(32024, res.Code);
+            pager.MaxRecords = ServerApplication.SysConfig.MaximumLookups;
+            Assert.Same(Result.Success, SearchApplet.AssertRecordCount(pager));
         }
     }
 }
