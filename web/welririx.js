@@ -66,7 +66,7 @@ var wx = (function () {
             x += '<COL' + attr('id', c.id) + attr('monk', c.monk) + attr('bind', c.bind) + attr('type', c.type) + attr('name', c.name) + attr('hide', c.hide) + attr('upd', c.upd) + '/>';
         });
         s.sort.forEach(function (n) { x += '<SORT>' + esc(n) + '</SORT>'; });
-        if (g.sel >= 0) x += row('sel', s.rows[g.sel]);
+        (g.picked || []).forEach(function (i) { x += row('sel', s.rows[i]); });
         (g.added || []).forEach(function (r) { x += row('add', r); });
         (g.updated || []).forEach(function (r) { x += row('upd', r); });
         (g.deleted || []).forEach(function (k) { x += '<DEL>' + esc(k) + '</DEL>'; });
@@ -114,11 +114,12 @@ var wx = (function () {
         });
     }
 
-    // A grid keeps its state (g.wx), the selected row (g.sel), the page and the row being edited.
+    // A grid keeps its state (g.wx), the selected rows (g.picked, the last g.sel), the page and the row being edited.
     function load(g, state) {
         if (!state.rows) state.rows = g.wx ? g.wx.rows : [];
         g.wx = state;
         g.sel = -1;
+        g.picked = [];
         g.page = 0;
         g.edit = null;
         draw(g);
@@ -142,7 +143,7 @@ var wx = (function () {
         if (g.edit && g.edit.row < 0) shown.push(-1);
         shown.forEach(function (i) {
             var r = i < 0 ? [] : s.rows[i], editing = g.edit && g.edit.row === i;
-            h += '<tr data-row="' + i + '"' + (i === g.sel ? ' style="background:#cde"' : '') + '>';
+            h += '<tr data-row="' + i + '"' + (g.picked.indexOf(i) < 0 ? '' : ' style="background:#cde"') + '>';
             s.columns.forEach(function (c, j) {
                 if (!c.hide) h += '<td>' + (editing && (i < 0 || c.upd) ? '<input data-cell="' + j + '"' + attr('value', r[j]) + '>'
                     : esc(r[j] === true ? 'Yes' : r[j] === false ? 'No' : r[j])) + '</td>';
@@ -179,6 +180,15 @@ var wx = (function () {
         }
     }
 
+    // Selects row i; Ctrl adds or removes it where the grid takes several (its MultiSelect).
+    // The rows are marked without drawing the grid again, so that a double-click stays on them.
+    function pick(g, i, add) {
+        var picked = add && /^true$/i.test(g.getAttribute('multiselect') || '') ? (g.picked || []) : [];
+        g.picked = picked.indexOf(i) < 0 ? picked.concat([i]) : picked.filter(function (r) { return r !== i; });
+        g.sel = i;
+        each(g.querySelectorAll('tr[data-row]'), function (r) { r.style.background = g.picked.indexOf(+r.getAttribute('data-row')) < 0 ? '' : '#cde'; });
+    }
+
     function grid(g) {
         load(g, JSON.parse(data(g, 'state')));
         g.onclick = function (e) {
@@ -191,15 +201,11 @@ var wx = (function () {
                 s.sort = [id];
                 post('PerformSearch', g.id);
             }
-            else if (tr) {
-                // Marks the row without drawing the grid again, so that a double-click stays on it.
-                g.sel = +tr.getAttribute('data-row');
-                each(g.querySelectorAll('tr[data-row]'), function (r) { r.style.background = r === tr ? '#cde' : ''; });
-            }
+            else if (tr) pick(g, +tr.getAttribute('data-row'), e.ctrlKey);
         };
         g.ondblclick = function (e) {
             var tr = e.target.closest('tr[data-row]');
-            if (tr && data(g, 'dbl') && !g.edit) { g.sel = +tr.getAttribute('data-row'); post(data(g, 'dbl'), g.id); }
+            if (tr && data(g, 'dbl') && !g.edit) { pick(g, +tr.getAttribute('data-row'), false); post(data(g, 'dbl'), g.id); }
         };
     }
 

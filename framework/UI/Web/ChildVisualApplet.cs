@@ -371,14 +371,12 @@ namespace Welririx.UI.Web
             return res;
         }
 
+        /// <summary>The return column's value (else the key) of the selected row; of several rows, their values in a list.</summary>
         private static object SelectedValue(GridState state, string returnColumnId)
         {
-            GridState.GridRow row = state.SelectedRows.FirstOrDefault();
-            if (row == null)
-                return null;
-            GridState.GridCell cell = row.Cells.FirstOrDefault(c => returnColumnId != null && (c.Column.Bind == returnColumnId || c.Column.ID == returnColumnId))
-                ?? row.Cells.FirstOrDefault(c => c.Column.ID == state.PrimaryColumn);
-            return cell == null ? null : cell.Value;
+            List<object> values = state.SelectedRows.Select(row => row.Cells.FirstOrDefault(c => returnColumnId != null && (c.Column.Bind == returnColumnId || c.Column.ID == returnColumnId))
+                ?? row.Cells.FirstOrDefault(c => c.Column.ID == state.PrimaryColumn)).Where(c => c != null).Select(c => c.Value).ToList();
+            return values.Count == 0 ? null : values.Count == 1 ? values[0] : string.Join(",", values);
         }
 
         /// <summary>The view's URL with this instance's apid and monk.</summary>

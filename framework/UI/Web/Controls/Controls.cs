@@ -102,7 +102,7 @@ namespace Welririx.UI.Web.Controls
                 w.Write("<input type=\"hidden\"" + input + ">");
                 return;
             }
-            double offset = LabelOffset.IsEmpty ? LabelTextLength * 8 : LabelOffset.Value;
+            double offset = LabelOffset.IsEmpty ? LabelTextLength * 9 : LabelOffset.Value;
             w.Write("<span" + Html.A("style", Html.Css(this)) + ">" + Html.Label(ClientID, LabelText, offset));
             w.Write("<input type=\"text\"" + input + Html.A("maxlength", MaxLength > 0 ? (object)MaxLength : null)
                 + Html.A("style", Width.IsEmpty ? null : "width:" + (Width.Value - offset) + "px") + ">");
@@ -211,7 +211,7 @@ namespace Welririx.UI.Web.Controls
 
         protected override void Render(HtmlTextWriter w)
         {
-            double offset = LabelOffset.IsEmpty ? 0 : LabelOffset.Value;
+            double offset = LabelOffset.IsEmpty ? (LabelText ?? "").Length * 9 : LabelOffset.Value;
             w.Write("<span" + Html.A("style", Html.Css(this)) + ">" + Html.Label(ClientID, LabelText, offset) + "<select" + Html.Value(this, "combo", Moniker, Bind)
                 + Html.A("style", Width.IsEmpty ? null : "width:" + (Width.Value - offset) + "px") + ">");
             if (SelectedIndex < 0)
