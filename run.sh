@@ -86,9 +86,11 @@ case "${1:-}" in
         run_tests ;;
     start)
         install_missing; setup_database; build; start_site
-        echo "Example:               http://127.0.0.1:8080/Example.aspx"
-        echo "System search popup:   http://127.0.0.1:8080/GenericSystemSearch.aspx?monk=Welririx.Search.SearchApplet&cFam=Resources&cTable=Department&cBind=Employee.Department.Code&cVal=ENG"
-        echo "(the example opens GenericSearch.aspx, CustomSearch.aspx and GlobalCodeDefinition.ascx through its applet)"
+        echo "Example:                http://127.0.0.1:8080/Example.aspx"
+        echo "Generic search:         http://127.0.0.1:8080/GenericSearch.aspx (opened by the example's Find buttons)"
+        echo "Custom search:          http://127.0.0.1:8080/CustomSearch.aspx?Path=Controls/EmployeeSearch.ascx&Title=Employee%20Search (opened by its Custom search buttons)"
+        echo "Code definition view:   GlobalCodeDefinition.ascx, swapped into the example by its Department codes button"
+        echo "System search popup:    http://127.0.0.1:8080/GenericSystemSearch.aspx?monk=Welririx.Search.SearchApplet&cFam=Resources&cTable=Department&cBind=Employee.Department.Code&cVal=ENG"
         echo "Stop with: ./run.sh stop" ;;
     stop)
         stop_site ;;
