@@ -106,3 +106,13 @@ ON CONFLICT DO NOTHING;
 INSERT INTO agy_employee_skill (skill_id, employee_id, skill) VALUES
     (1, 2, 'Welding'), (2, 2, 'Drafting'), (3, 3, 'Drafting'), (4, 6, 'Forklift')
 ON CONFLICT DO NOTHING;
+
+-- More employees, so that a search of all of them fills more than one page of the grid.
+INSERT INTO res_identity (identity_id, first_name, last_name)
+    SELECT g, 'Temp', 'Worker' || g FROM generate_series(101, 124) g
+ON CONFLICT DO NOTHING;
+INSERT INTO res_contact (contact_id, identity_id) SELECT g, g FROM generate_series(101, 124) g
+ON CONFLICT DO NOTHING;
+INSERT INTO res_employee (employee_id, employee_number, department_code, contact_id, supervisor_id, hire_date, effective_date)
+    SELECT g, 'E' || g, 'OPS', g, 6, DATE '2023-01-01' + g, DATE '2023-01-01' + g FROM generate_series(101, 124) g
+ON CONFLICT DO NOTHING;

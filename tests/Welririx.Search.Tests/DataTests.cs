@@ -104,6 +104,7 @@ namespace Welririx.Search.Tests
         {
             DBOperativeCollection wheres = new DBOperativeCollection();
             wheres.Add(new IDOperativeByCommonID("Resources", "Employee.Status", ComparisonOperator.Equals, "A"));
+            wheres.Add(new IDOperativeByCommonID("Resources", "Employee.EmployeeNumber", ComparisonOperator.Like, "E00%"));
             DBOperativeCollection selects = new DBOperativeCollection();
             selects.Add(new IDOperativeByCommonID("Resources", "Employee.Department.Description"));
             DBOperativeCollection orders = new DBOperativeCollection();

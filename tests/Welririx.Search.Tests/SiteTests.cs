@@ -7,6 +7,10 @@ using System.Net.Http;
 using System.Text.RegularExpressions;
 using System.Web;
 using System.Web.Script.Serialization;
+using Welririx.Core;
+using Welririx.Core.AccessControl;
+using Welririx.Core.Data;
+using Welririx.UI.Web.Controls;
 using Xunit;
 
 namespace Welririx.Search.Tests
@@ -164,6 +168,24 @@ namespace Welririx.Search.Tests
             Assert.Equal("codeView", swap["id"]);
             Assert.Equal("Welririx.Search.SearchApplet", swap["monk"]);
             Assert.Equal(new[] { "ADM", "ENG", "FIN", "OPS" }, Column(State((string)swap["html"], "sGrid"), 0));
+        }
+            /// <summary>A user granted the edit right of the department codes alone.</summary>
+        private class EditorOnly : IAccessUser
+        {
+            public CDBProvider UsersDefaultProvider { get { return new CDBProvider(); } }
+            public CDBProvider GetProvider() { return UsersDefaultProvider; }
+            public bool HasAccess(int accessId) { return accessId == 102; }
+        }
+
+        [Fact]
+        public void CodeGridOffersOnlyWhatTheUsersRightsAllow()
+        {
+            SchemaTable departments = null;
+            new CDBProvider().GetSchemaLoader().GetTableInfo("Resources", "Department", out departments).Assert();
+            System.Web.UI.Control form = new System.Web.UI.Control();
+            new GenericSearchPageBuilder { Table = departments, Controls = form.Controls, CurrentUser = new EditorOnly() }.CreateSearchPage();
+            Grid grid = form.Controls.Cast<System.Web.UI.Control>().OfType<Grid>().Single();
+            Assert.Equal(new[] { false, true, false }, new[] { grid.CanAdd, grid.CanEdit, grid.CanDelete });
         }
     }
 }
