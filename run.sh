@@ -68,7 +68,7 @@ start_site() {
         >"$RUN/fastcgi.log" 2>&1 &
     echo $! >"$RUN/fastcgi.pid"
     /usr/sbin/nginx -p "$RUN/nginx" -c "$ROOT/web/nginx.conf" -g "pid $RUN/nginx.pid;"
-    for i in $(seq 90); do curl -sf -o /dev/null 127.0.0.1:8080/Example.aspx && break; sleep 1; done
+    for i in $(seq 180); do curl -sf -o /dev/null 127.0.0.1:8080/Example.aspx && break; sleep 1; done
 }
 
 stop_site() {
