@@ -4682,13 +4682,11 @@ namespace Welririx.Search
                             { oaRet[1] = System.DateTime.MaxValue; }
                             break;
                         case EditBox.TextFormats.WholeNumber:
-                            // The test uses || and text is never null, so CastToInt always runs
-                            // and the 0 and MaxValue defaults are never used.
-                            if (oaRet[0] != null || (oaRet[0] as string) != string.Empty)
+                            if (oaRet[0] != null && (oaRet[0] as string) != String.Empty)
                             { oaRet[0] = Converter.CastToInt(oaRet[0]); }
                             else
                             { oaRet[0] = 0; }
-                            if (oaRet[1] != null || (oaRet[1] as string) != String.Empty)
+                            if (oaRet[1] != null && (oaRet[1] as string) != String.Empty)
                             { oaRet[1] = Converter.CastToInt(oaRet[1]); }
                             else
                             { oaRet[1] = Int32.MaxValue; }

@@ -82,6 +82,9 @@ namespace Welririx.Search.Tests
             + "<ITEM name=\"SearchRange_Hired\" kind=\"range\" from=\"&gt;=\" to=\"&lt;=\">"
             + "<BOX name=\"Hired_from\" monk=\"Welririx.Resources.Employee\" dest=\"HireDate\" fmt=\"Date\">2020-01-01</BOX>"
             + "<BOX name=\"Hired_to\" monk=\"Welririx.Resources.Employee\" dest=\"HireDate\" fmt=\"Date\">2020-12-31</BOX></ITEM>"
+            + "<ITEM name=\"SearchRange_Id\" kind=\"range\" from=\"&gt;=\" to=\"&lt;=\">"
+            + "<BOX name=\"Id_from\" monk=\"Welririx.Resources.Employee\" dest=\"EmployeeID\" fmt=\"WholeNumber\">3</BOX>"
+            + "<BOX name=\"Id_to\" monk=\"Welririx.Resources.Employee\" dest=\"EmployeeID\" fmt=\"WholeNumber\"></BOX></ITEM>"
             + "</COMP></DATA>";
 
         private readonly HttpSessionStateContainer m_session = new HttpSessionStateContainer("s", new SessionStateItemCollection(),
@@ -141,6 +144,7 @@ namespace Welririx.Search.Tests
             Assert.Equal("Smi%", search.GetReportParameter("Employee.LastName"));
             object[] range = (object[])search.GetReportParameter("Employee.HireDate");
             Assert.Equal(new DateTime(2020, 12, 31), range[1]);
+            Assert.Equal(new object[] { 3, Int32.MaxValue }, (object[])search.GetReportParameter("Employee.EmployeeID"));
             Assert.Null(search.GetReportParameter("Employee.FirstName"));
         }
 
