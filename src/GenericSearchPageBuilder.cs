@@ -308,7 +308,7 @@ namespace Welririx.Search
 					if (statusResult.IsSuccess)
 					{	
 						//The grid is formatted for placement and anchor
-						m_CurrentPanelHeight = m_CurrentPanelHeight + GenericSearchPageBuilder.GridSeperator;
+						m_CurrentPageHeight = m_CurrentPageHeight + GenericSearchPageBuilder.GridSeperator;
 						searchGrid.Style["TOP"] = m_CurrentPageHeight.ToString();
 						
 						int largestContW = 0;

@@ -4259,8 +4259,7 @@ namespace Welririx.Search
                                     }
                                     else
                                     {
-                                      // A bind without '.' rolls back, but the loop goes on and
-                                      // the failed result is overwritten by later cells.
+                                      // A bind without '.' rolls back and stops at this cell.
                                       comp.RollBackTransaction();
                                         string message = "";
                                         string[] parameters = new string[]{gridCell.Column.Bind};
@@ -4269,6 +4268,7 @@ namespace Welririx.Search
                                         
                                         res = new Result(32005, ResultSeverity.Error,
                                                           message);
+                                        break;
                                     }
                                 }
 
@@ -4393,7 +4393,7 @@ namespace Welririx.Search
                                             if (res.HasFailed)
                                                 break;
                                             //If Effectivedate and ExpireDate exists in the Gridcell Compare their values
-                                            if (res.IsSuccess && gridCell.Column.ID != gridState.PrimaryColumn && (gridCell.Value.ToString().Length > 0 || sBind == "Description"))
+                                            if (res.IsSuccess && gridCell.Column.ID != gridState.PrimaryColumn && gridCell.Value != null && (gridCell.Value.ToString().Length > 0 || sBind == "Description"))
                                             {
                                                 if (sBind.ToLower().Contains("effectivedate"))
                                                 {

@@ -31,7 +31,7 @@ namespace Welririx.Search.Service
 
         /// <summary>
         /// Throws when no select operatives could be produced. Runs a union query only when union
-        /// where operatives were supplied.
+        /// where operatives were registered on the builder.
         /// </summary>
         public SearchResults PerformSearch()
         {
@@ -45,9 +45,9 @@ namespace Welririx.Search.Service
             DataSetPager results;
             string sql;
 
-            // The union path is chosen from the context's union operatives, which
-            // PopulateWhereOperatives only registers when initial where operatives exist too.
-            if(_context.UnionWhereOperatives != null && _context.UnionWhereOperatives.Count > 0 )
+            // The union path is taken only when PopulateWhereOperatives registered union parts
+            // on the builder, which it does not in substitute mode or without initial where operatives.
+            if(_context.QueryBuilder.UnionWhereOperatives.Any())
                 _context.QueryBuilder.ExecuteUnionSql(null, null, out results, out sql).Assert("Unable to perform the requested search");
             else
                 _context.QueryBuilder.ExecuteSql(null, null, out results, out sql).Assert("Unable to perform the requested search");
