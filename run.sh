@@ -28,7 +28,11 @@ install_missing() {
 
 setup_database() {
     [ -d /etc/postgresql/15/main ] || pg_createcluster 15 main >/dev/null
-    pg_ctlcluster 15 main status >/dev/null 2>&1 || pg_ctlcluster 15 main start
+    # a server ended just before (as at the end of a session) holds its lock until it is reaped
+    for i in $(seq 30); do
+        pg_isready -q && break
+        pg_ctlcluster 15 main start 2>/dev/null || sleep 1
+    done
     local q="psql -qtAc"
     su postgres -c "$q \"SELECT 1 FROM pg_roles WHERE rolname = 'welririx'\"" | grep -q 1 ||
         su postgres -c "$q \"CREATE ROLE welririx LOGIN PASSWORD 'welririx'\""
