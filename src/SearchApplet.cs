@@ -37,7 +37,7 @@ namespace Welririx.Search
     //session constants
     internal static string GridSessionNoDistinct = "GridNoDistinct_";
 
-    #region Metal strings ids
+    #region Local string ids
     private const string LCLSTRNG_ERR_MONIKER = "Error_SearchColumnMonikerNotFound";
 
     #endregion
@@ -180,7 +180,7 @@ namespace Welririx.Search
         get
         {
             Moniker searchMoniker;
-            string sPath = ((System.Web.UI.Page)base.VContext.Page).Request.ApplicationPath;
+            string sPath = base.VContext.Page.Request.ApplicationPath;
             
             ServerApplication.GetMoniker("Welririx.Search.SearchApplet",
                     true, out searchMoniker);
@@ -461,7 +461,7 @@ namespace Welririx.Search
 
     #endregion
 
-    #region Initialization Overrides (InitView, InitialGrid, etc.)
+    #region Initialization Overrides (InitView, ToWindowObjects, etc.)
 
     /// <summary>
     /// Overrides the standard InitView method, since we want to control other functionalities in the Search.
@@ -939,7 +939,7 @@ namespace Welririx.Search
           res += table.LoadByKey();
           if (res.IsSuccess)
           {
-              string productFamilyTable = table.ProductFamily.Owner + "." + table.ProductFamily.Name + "." + ((ITableBase)table).CommonID;
+              string productFamilyTable = table.ProductFamily.Owner + "." + table.ProductFamily.Name + "." + table.CommonID;
 
               IComponent controlComp = null;                //declared for usage in GenericSearchPageBuilder
               controlComp = ServerApplication.NewComponent(productFamilyTable, null, CurrentUser);
@@ -1093,7 +1093,7 @@ namespace Welririx.Search
     /// </summary>
     private void StorePageInformation()
     {
-        System.Web.UI.Page page = this.Page as System.Web.UI.Page;
+        System.Web.UI.Page page = this.Page;
         
         // The page name comes from the request path; for NewView and CustomSearch it is taken
         // instead from the target URL's first query parameter, e.g. "x.aspx?Page/Path.ascx&T=1"
@@ -1114,7 +1114,7 @@ namespace Welririx.Search
         }
         else if (this._page.ToUpper().CompareTo("CUSTOMSEARCH.ASPX") == 0)
         {
-            this._page = page.Request.RawUrl.ToString();
+            this._page = page.Request.RawUrl;
             if (this._page.IndexOf("?") > -1 && this._page.IndexOf("&") > this._page.IndexOf("?"))
             {
                 int intStart = this._page.IndexOf("?") + 1;
@@ -1171,19 +1171,19 @@ namespace Welririx.Search
               Control grid = null;
 
               //This is an editbox grid search
-              grid = this.FindControlChild(this.Page, SearchApplet.EditBoxGridName) as System.Web.UI.Control;
+              grid = this.FindControlChild(this.Page, SearchApplet.EditBoxGridName);
               
               if (grid == null) 
               {
                 // regular System grid
-                grid = this.FindControlChild(this.Page, SearchApplet.SystemSearchGridName) as System.Web.UI.Control;
+                grid = this.FindControlChild(this.Page, SearchApplet.SystemSearchGridName);
               }
               else 
               {
                 // wi 16900 
                 // searches using editbox grid need to have their column collection
                 // set to the appropriate grid name
-                grid = this.FindControlChild(this.Page, ((EditBox)grid).Text ) as System.Web.UI.Control;
+                grid = this.FindControlChild(this.Page, ((EditBox)grid).Text );
               }
               
               if (grid != null)
@@ -1304,7 +1304,7 @@ namespace Welririx.Search
 
           if(ctrlPath != null && ctrlPath.Length > 0)
           {
-            System.Web.UI.Page page = this.VContext.Page as System.Web.UI.Page;
+            System.Web.UI.Page page = this.VContext.Page;
 
             try
             {
@@ -1522,13 +1522,13 @@ namespace Welririx.Search
                 // For an asset match, ".Asset" is inserted between the component name and the key
                 // unless the moniker already ends in "Inspection" or ".Asset", e.g. name "Pipe",
                 // key "PipeID" gives "Pipe.Asset.PipeID".
-                var asset_append = (isAssetMatch) 
+                var assetSuffix = (isAssetMatch) 
                   ? (sMoniker.EndsWith("Inspection") || sMoniker.EndsWith(".Asset") ? string.Empty : ".Asset")
                   : string.Empty;
                 // Format places the argument {2} before {1}, so the result reads name, suffix,
                 // then key.
                 ops.Add(new IDOperativeByCommonID(family,
-                    string.Format("{0}{2}.{1}", name, primaryKey, asset_append),
+                    string.Format("{0}{2}.{1}", name, primaryKey, assetSuffix),
                                                   ComparisonOperator.In,
                                                   lstPKs));
                 // Substitute mode replaces every where operative built from the form, so the grid
@@ -1542,7 +1542,7 @@ namespace Welririx.Search
 
     }
     /// <summary>
-    /// Performs a search using the queryBuilder and the new Where ops to substitute replace the controls
+    /// Performs a search using the queryBuilder, with the new Where ops in place of those of the controls
     /// </summary>
     protected Result PerformSearchUsingWhereOps(DBOperativeCollection wheres)
     {
@@ -1606,29 +1606,29 @@ namespace Welririx.Search
 
             if (res.IsSuccess && extensions != null)
             {
-                foreach (AgencyPageExtension _extension in extensions)
+                foreach (AgencyPageExtension extension in extensions)
                 {
                     // Drops the first moniker segment, e.g. "Agency.Ext.Child" gives "Ext.Child".
-                    childPCK = _extension.ChildMoniker.Substring(_extension.ChildMoniker.IndexOf('.') + 1);
-                    parentProperty = _extension.ParentMoniker.Substring(_extension.ParentMoniker.IndexOf('.') + 1);
+                    childPCK = extension.ChildMoniker.Substring(extension.ChildMoniker.IndexOf('.') + 1);
+                    parentProperty = extension.ParentMoniker.Substring(extension.ParentMoniker.IndexOf('.') + 1);
 
                     System.Type CompChildType = null;
-                    ServerApplication.GetType(_extension.ChildMoniker, ref CompChildType).Assert(
-                        "Unable to load System.Type for Moniker " + _extension.ChildMoniker);
+                    ServerApplication.GetType(extension.ChildMoniker, ref CompChildType).Assert(
+                        "Unable to load System.Type for Moniker " + extension.ChildMoniker);
 
                     CardinalityRelation type = CardinalityRelation.OneToOne;
                     // A collection child joins one-to-many on its item component rather than on
                     // the collection itself.
                     if (CompChildType.GetInterface(typeof(IComponentCollection).FullName) != null)
                     {//if the child is a collection
-                        IComponentCollection _childList = (IComponentCollection)ServerApplication.NewComponent(
-                                          _extension.ChildMoniker, CurrentUser);
+                        IComponentCollection childList = (IComponentCollection)ServerApplication.NewComponent(
+                                          extension.ChildMoniker, CurrentUser);
                         type = CardinalityRelation.OneToMany;
-                        childPCK = _childList.ChildListCompMoniker.Substring(_childList.ChildListCompMoniker.IndexOf('.') + 1);
+                        childPCK = childList.ChildListCompMoniker.Substring(childList.ChildListCompMoniker.IndexOf('.') + 1);
                     }
 
                     builder.AddPrimaryRelation(childPCK, parentProperty,
-                                          _extension.ChildProperty, _extension.ParentProperty, type);
+                                          extension.ChildProperty, extension.ParentProperty, type);
                 }
             }
         }
@@ -1995,8 +1995,7 @@ namespace Welririx.Search
             }
             else if (UnionWheres.Count == 1)
             {
-               DBOperativeCollection x = UnionWheres[0].Item;
-               return PerformSearch(x, false, builder); 
+               return PerformSearch(UnionWheres[0].Item, false, builder); 
             }
 
             foreach (UnionListItem item in UnionWheres)
@@ -2145,7 +2144,7 @@ namespace Welririx.Search
         if (m_InitialLoad)
         {
             Control editBox = this.FindControlChild(this.VContext.Page,
-                SearchApplet.EditBoxGridName) as System.Web.UI.Control;
+                SearchApplet.EditBoxGridName);
 
             if (editBox != null)
             {
@@ -2711,18 +2710,18 @@ namespace Welririx.Search
                     }
 
 
-                    // this is what the GCCC field was set to, we can use it as a check for view
+                    // this is what the baseTableInfo box was set to, we can use it as a check for view
                     controlValues = ((EditBox)this.FindControl(EditBoxCodeNameForNonCodeDef)).Text;
 
                 }
                 else
                 {
                     // The value stored in editBox got lost when we pressed SEARCH  or PRINT
-                    // The ContorlValues have the reference of the value stored in the Edit Box.
+                    // The ControlValues have the reference of the value stored in the Edit Box.
 
                     addDateValue = VContext.ControlValues["ebAddDateSearch"].ToString();
 
-                    // this is what the GCCC field was set to, we can use it as a check for view
+                    // this is what the baseTableInfo box was set to, we can use it as a check for view
                     controlValues = VContext.ControlValues[SearchApplet.EditBoxCodeNameForNonCodeDef].ToString();
                 }
 
@@ -2964,7 +2963,7 @@ namespace Welririx.Search
         
         String name = SystemSearchGridName;
 
-        Control ctrl = FindControlChild(this.Page, name) as System.Web.UI.Control;
+        Control ctrl = FindControlChild(this.Page, name);
 
         // Looks for the standard grid first, then the grid named by the edit box; the edit box
         // grid is fetched as a control only during initial load.
@@ -2976,7 +2975,7 @@ namespace Welririx.Search
             {
               if (this.m_InitialLoad && name != null)
               {
-                  ctrl = FindControlChild(this.VContext.Page, name) as System.Web.UI.Control;
+                  ctrl = FindControlChild(this.VContext.Page, name);
               }
             }
             else 
@@ -3071,7 +3070,7 @@ namespace Welririx.Search
 
               String Family = Core.Business.Moniker.GetFamilyName(Moniker);
 
-                // if we can't extract the _family information
+                // if we can't extract the family information
                 // this will be null, and we will want to check for null
                 if (Family != null)
                 {
@@ -3153,7 +3152,7 @@ namespace Welririx.Search
             foreach (GridColumn gridColumn in gridState.Columns)
             {
                 DataColumn column=null;
-                String enumBind = "";
+                String enumColumnName = "";
                 String moniker = gridColumn.Moniker;
                 String bind = gridColumn.Bind;
 
@@ -3167,7 +3166,7 @@ namespace Welririx.Search
                         if (table.Columns[i].Caption != null && table.Columns[i].Caption.ToUpper() == bind.ToUpper())
                         {
                             column = table.Columns[i];
-                            enumBind = "EnumColumn_" + column.ColumnName;
+                            enumColumnName = "EnumColumn_" + column.ColumnName;
                             break;
                         }
                     }
@@ -3191,15 +3190,15 @@ namespace Welririx.Search
                                 // caption is cleared; char enums are overwritten in place.
                                 if (!charEnum)
                                 {
-                                    if (!table.Columns.Contains(enumBind))
+                                    if (!table.Columns.Contains(enumColumnName))
                                     {
-                                        colEnumDescr = new DataColumn(enumBind, typeof(string));
+                                        colEnumDescr = new DataColumn(enumColumnName, typeof(string));
                                         colEnumDescr.Caption = column.Caption;
                                         table.Columns.Add(colEnumDescr);
                                     }
                                     else
                                     {
-                                        colEnumDescr = table.Columns[enumBind];
+                                        colEnumDescr = table.Columns[enumColumnName];
                                     }
 
                                     column.ExtendedProperties["OldCaption"] = column.Caption;
@@ -3452,7 +3451,7 @@ namespace Welririx.Search
     }
 
     /// <summary>
-    /// This method disables auto refresh throughout the lifetime of the call using try finally blocks.
+    /// This method disables auto paging throughout the lifetime of the call using try finally blocks.
     /// </summary>
     private Result LoadGridDataWithoutPaging(DataTablePager pager, GridState gridState)
     {
@@ -3650,9 +3649,9 @@ namespace Welririx.Search
             // Example bind: Asset_Management.Asset.AssetNumber( from UISource )
             //                  Asset.AssetNumber
             //                  Maintenance_Management.Inspection.StandardInspection.StandardInspectionID
-            String table = bind.Substring( bind.LastIndexOf(".") + 1 );
+            String column = bind.Substring( bind.LastIndexOf(".") + 1 );
             
-            if (family == null || table == null || bind == null)
+            if (family == null || column == null || bind == null)
             {
                 if (genSearch)
                 {// WI 15422 - search doesnt throw an exception if 
@@ -3669,7 +3668,7 @@ namespace Welririx.Search
                 Boolean isViewTable = false;
                 SchemaTable Schema = null;
 
-                // ApplyPageLayouts
+                // schema loader of the user's default provider
                 loader = ServerApplication.GetSchemaLoader(this.Context.CurrentUser.UsersDefaultProvider);
 
                 // WI 15422 - the Product Family name is fetched from ProductFamilytableCache
@@ -3909,7 +3908,7 @@ namespace Welririx.Search
     {
         Result res = Result.Success;
         
-        string assetBindPath = string.Empty;
+        string assetMoniker = string.Empty;
         foreach (VisualDelegate child in base.ChildDelegates)
         {
             if (child is ContainedVisualDelegate)
@@ -3919,7 +3918,7 @@ namespace Welririx.Search
                 if (child.Moniker.IndexOf("Welririx.AssetManagement.AssetControl_") > -1
                     && child.Moniker != "Welririx.AssetManagement.AssetControl_NULLApplet")
                 {
-                    assetBindPath = child.Moniker;
+                    assetMoniker = child.Moniker;
                     continue;
                 }
 
@@ -3941,9 +3940,9 @@ namespace Welririx.Search
         }
 
         // use a special message to reset extra ui on an asset control
-        if (assetBindPath != string.Empty)
+        if (assetMoniker != string.Empty)
         {
-            VisualDelegate assetChild = base.FindChild(assetBindPath);
+            VisualDelegate assetChild = base.FindChild(assetMoniker);
             if (assetChild != null)
             { res = base.CallChildApplet(assetChild, "ClearAssetControl"); }
         }
@@ -3966,10 +3965,10 @@ namespace Welririx.Search
         if (gridState == null)
         {
             // this tries to find the GridState of a search that uses an editbox to determine
-            // the name of the grid it wants the TestDataTable to be loaded into.
-            String edName = this.GetGridName();
+            // the name of the grid it wants the search results loaded into.
+            String gridName = this.GetGridName();
         
-            if (edName == null)
+            if (gridName == null)
             {
                 // this takes the first Gridname that is found.  This is here because
                 // there can be more than one grid on a search
@@ -3978,7 +3977,7 @@ namespace Welririx.Search
                 {
                     if (ide.Key.ToString().IndexOf(SearchApplet.EditBoxGridName) != -1)
                     {
-                        edName = ide.Value.ToString();
+                        gridName = ide.Value.ToString();
                         break;
                     }
                 }
@@ -3986,9 +3985,9 @@ namespace Welririx.Search
 
             // if any of the following criteria are met, then retrieve the gridstate from the grid
             // bind
-            if (edName != null)
+            if (gridName != null)
             {
-                gridState = this.GetControlValue(edName) as GridState;
+                gridState = this.GetControlValue(gridName) as GridState;
             }
         }
         
@@ -4635,12 +4634,12 @@ namespace Welririx.Search
     {
         // The reason for this ordering is so that the ebRange is checked
         // before the individual controls so that we don't put out a search on one half of the range.
-        IOrderedEnumerable<DictionaryEntry> hsBanished =
+        IOrderedEnumerable<DictionaryEntry> hsOrdered =
             from DictionaryEntry x in VContext.ControlValues
             orderby x.Value is SearchRange descending 
             select x;
 
-        foreach (DictionaryEntry hs in hsBanished)
+        foreach (DictionaryEntry hs in hsOrdered)
         {
             if (!(hs.Value is GridState))
             {
@@ -4698,9 +4697,9 @@ namespace Welririx.Search
                 }
                 else
                 {
-                    string sFamily, sName;
-                    base.GetCommonValue(hs.Key.ToString(), out sFamily, out sName);
-                    if (sId == sFamily)
+                    string sBind, sMoniker;
+                    base.GetCommonValue(hs.Key.ToString(), out sBind, out sMoniker);
+                    if (sId == sBind)
                     {
                         // An empty string is returned as null so the report treats it as no
                         // parameter.
