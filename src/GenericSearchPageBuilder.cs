@@ -59,7 +59,7 @@ namespace Welririx.Search
 		/// This starts at the same value as PanelBottomSeperator, which gives the top margin above
 		/// the first criteria row.
 		/// </summary>
-		private int m_CurrentPanelHeight = 8; //PanelBottonSeperator;
+		private int m_CurrentPanelHeight = PanelBottomSeperator;
 		private int m_CurrentPageHeight = 0;
 		
 		private int m_ControlCount = 1;
@@ -350,10 +350,10 @@ namespace Welririx.Search
 
 				while (m_ControlCount < firstControlIndex + 3)
 				{
-					Welririx.UI.Web.Controls.EditBox nonIdentity = new Welririx.UI.Web.Controls.EditBox();
-					nonIdentity.ID = "SearchEdit_editbox" + (m_ControlCount+1);
-					nonIdentity.Moniker = moniker;
-					nonIdentity.MaxLength = 30;
+					Welririx.UI.Web.Controls.EditBox employeeBox = new Welririx.UI.Web.Controls.EditBox();
+					employeeBox.ID = "SearchEdit_editbox" + (m_ControlCount+1);
+					employeeBox.Moniker = moniker;
+					employeeBox.MaxLength = 30;
 
 					// The largest title is overwritten with 10 characters, so the labels are
 					// aligned for these fixed captions.
@@ -361,31 +361,31 @@ namespace Welririx.Search
 
 					if (firstControlIndex == m_ControlCount)
 					{
-						nonIdentity.Bind = "Employee.Contact.Identity.FirstName";
-						nonIdentity.LabelText = "First Name";
-						nonIdentity.Width = Welririx.Search.GenericSearchPageBuilder.MaxEditBoxSize;
-						nonIdentity.MaxLength = 30;
+						employeeBox.Bind = "Employee.Contact.Identity.FirstName";
+						employeeBox.LabelText = "First Name";
+						employeeBox.Width = Welririx.Search.GenericSearchPageBuilder.MaxEditBoxSize;
+						employeeBox.MaxLength = 30;
 					}
 					else if (firstControlIndex+1 == m_ControlCount)
 					{
-						nonIdentity.Bind = "Employee.Contact.Identity.LastName";
-						nonIdentity.LabelText = "Last Name";
-						nonIdentity.Width = 293;
-						nonIdentity.MaxLength = 30;
+						employeeBox.Bind = "Employee.Contact.Identity.LastName";
+						employeeBox.LabelText = "Last Name";
+						employeeBox.Width = 293;
+						employeeBox.MaxLength = 30;
 					}
 					else
 					{
-						nonIdentity.HasPopupButton = true;
-						nonIdentity.Bind = "Employee.Supervisor.EmployeeID";
-						nonIdentity.LabelText = "Supervisor";
-						nonIdentity.Width = 160;
-						nonIdentity.MaxLength = 12;
+						employeeBox.HasPopupButton = true;
+						employeeBox.Bind = "Employee.Supervisor.EmployeeID";
+						employeeBox.LabelText = "Supervisor";
+						employeeBox.Width = 160;
+						employeeBox.MaxLength = 12;
 					}
 
-					m_CurrentPanelHeight += (int) nonIdentity.Height.Value + EditTopSeperator;
-					nonIdentity.Left = EditLeftSeperator.ToString();
-					nonIdentity.Top = m_CurrentPanelHeight.ToString();
-					box.Controls.Add(nonIdentity);
+					m_CurrentPanelHeight += (int) employeeBox.Height.Value + EditTopSeperator;
+					employeeBox.Left = EditLeftSeperator.ToString();
+					employeeBox.Top = m_CurrentPanelHeight.ToString();
+					box.Controls.Add(employeeBox);
 				
 					m_ControlCount++;	
 				}
@@ -428,29 +428,29 @@ namespace Welririx.Search
 
 					// The width logic always ends at 330, which is capped to MaxGridColumnSize, so
 					// each of the four columns is 200 px.
-					int temp1 = 30;
-					int temp2 = 110;
+					int columnWidth = 30;
+					int displayLength = 110;
 
-					if (temp1 != 0)
+					if (columnWidth != 0)
 					{
-						temp1 = 330;
-						if (temp1 < temp2)
-							temp1 = temp2;
+						columnWidth = 330;
+						if (columnWidth < displayLength)
+							columnWidth = displayLength;
 					}
 					else
 					{
-						if (temp2 > NonTextControlSize)
-							temp1 = temp2;
+						if (displayLength > NonTextControlSize)
+							columnWidth = displayLength;
 						else
-							temp1 = NonTextControlSize;
+							columnWidth = NonTextControlSize;
 					}
 
-					if (temp1 > MaxGridColumnSize)
+					if (columnWidth > MaxGridColumnSize)
 					{
 						newGridColumn.Width = Unit.Pixel(MaxGridColumnSize);
 					}
 					else
-						newGridColumn.Width = Unit.Pixel(temp1);
+						newGridColumn.Width = Unit.Pixel(columnWidth);
 				}
 			}
 		}
@@ -522,38 +522,38 @@ namespace Welririx.Search
 			// longest label in characters, or 10 once the employee fields are added.
 			if (m_LargestTitle > 0)
 			{
-				int longText = 0;
+				int labelPadding = 0;
 
 				if (m_LargestTitle <= PixelToCharLabelThreshhold)
 				{
-					longText = PixelToCharLabelPadding;
+					labelPadding = PixelToCharLabelPadding;
 				}
 
 				// m_LargestTitle is turned from characters into pixels here. For example, a
 				// 12-character title gives 96 px with no padding, while a 3-character title gives
 				// 24 + 10 = 34 px.
 				m_LargestTitle = m_LargestTitle * PixelToCharLabel;
-				int largestCtlLabelLen = m_LargestTitle + longText;
+				int largestCtlLabelLen = m_LargestTitle + labelPadding;
 			
 				foreach (System.Web.UI.Control ctl in box.Controls)
 				{
-					Welririx.UI.Web.Controls.IControlSize efCtl = ctl as Welririx.UI.Web.Controls.IControlSize;
-					if (efCtl != null)
+					Welririx.UI.Web.Controls.IControlSize sizedControl = ctl as Welririx.UI.Web.Controls.IControlSize;
+					if (sizedControl != null)
 					{
-						int textLen = efCtl.LabelTextLength * PixelToCharLabel;
+						int textLen = sizedControl.LabelTextLength * PixelToCharLabel;
 						if (textLen > 0)
 						{
 							// Each control grows by the gap between the widest label and its own
 							// label, so all inputs start at the same x. For example, a width of
 							// 150 with a 5-character label (40 px) and a widest label of 96 px
 							// becomes 150 + 96 - 40 = 206.
-							efCtl.Width = Unit.Pixel((int)efCtl.Width.Value + largestCtlLabelLen - textLen);
-							efCtl.LabelOffset = Unit.Pixel(largestCtlLabelLen);
+							sizedControl.Width = Unit.Pixel((int)sizedControl.Width.Value + largestCtlLabelLen - textLen);
+							sizedControl.LabelOffset = Unit.Pixel(largestCtlLabelLen);
 
 							// largestCont ends as the widest adjusted control. The Effective Only
 							// check box is placed to the right of it.
-							if (efCtl.Width.Value > largestCont)
-								largestCont = (int)efCtl.Width.Value;
+							if (sizedControl.Width.Value > largestCont)
+								largestCont = (int)sizedControl.Width.Value;
 						}
 					}
 				}
@@ -563,7 +563,7 @@ namespace Welririx.Search
 		}
 
 		/// <summary>
-		/// AddGridColums takes in a pre-defined grid with couple default properties and a list of schema items, and adds
+		/// AddGridColumns takes in a pre-defined grid with couple default properties and a list of schema items, and adds
 		/// grid columns onto grid based on those schema items.
 		/// </summary>		
 		private Welririx.Core.Result AddGridColumns(Welririx.UI.Web.Controls.Grid grid, System.Collections.ArrayList columns,
@@ -598,7 +598,7 @@ namespace Welririx.Search
 					searchColumn.Bind = tableName + "." + column.CommonID;
 				}
 
-				searchColumn.MaxSize = (int) column.Length;
+				searchColumn.MaxSize = column.Length;
 
 				if(column.DisplayTitle != null && column.DisplayTitle.Length > 0)
 				{
@@ -682,8 +682,8 @@ namespace Welririx.Search
 						Welririx.Core.Business.IComponent component = Welririx.Core.ServerApplication.NewComponent(moniker, CurrentUser);
 						if(component != null)
 						{
-							object checkConstraint = component.GetProperty(searchColumn.Bind);
-							if(checkConstraint is bool)
+							object propertyValue = component.GetProperty(searchColumn.Bind);
+							if(propertyValue is bool)
 							{
 								searchColumn.DataType = Welririx.UI.Web.Controls.DataType.Boolean;
 								searchColumn.Format = Welririx.UI.Web.Controls.EditBox.TextFormats.Unformatted;
@@ -731,27 +731,27 @@ namespace Welririx.Search
 					// than the header text. For example, length 10 with header "Name" gives
 					// max(110, 44) = 110. Length 0 gives the header width or 100, whichever is
 					// larger, and the result is capped at 200 px.
-					int temp1 = column.Length;
-					if (temp1 != 0)
+					int columnWidth = column.Length;
+					if (columnWidth != 0)
 					{
-						temp1 = column.Length * PixelToCharGridText;
-						if (temp1 < displayLength)
-							temp1 = displayLength;
+						columnWidth = column.Length * PixelToCharGridText;
+						if (columnWidth < displayLength)
+							columnWidth = displayLength;
 					}
 					else
 					{
 						if (displayLength > NonTextControlSize)
-							temp1 = displayLength;
+							columnWidth = displayLength;
 						else
-							temp1 = NonTextControlSize;
+							columnWidth = NonTextControlSize;
 					}
 
-					if (temp1 > MaxGridColumnSize)
+					if (columnWidth > MaxGridColumnSize)
 					{
 						searchColumn.Width = Unit.Pixel(MaxGridColumnSize);
 					} 
 					else
-						searchColumn.Width = Unit.Pixel(temp1);
+						searchColumn.Width = Unit.Pixel(columnWidth);
 				}
 			}
 
@@ -793,7 +793,7 @@ namespace Welririx.Search
 					searchCriteria.Bind = tableName + "." + column.CommonID;
 				}
 
-				searchCriteria.MaxLength = (int) column.Length;
+				searchCriteria.MaxLength = column.Length;
 				
 				if(column.DisplayTitle != null && column.DisplayTitle.Length > 0)
 				{
@@ -813,32 +813,32 @@ namespace Welririx.Search
 
 				// Converts TitleWidth from char to pixel. 
 				// The constant value 8 is the client browser configuration dependent. Maybe it shouldn't be changed.
-				int temp0 = searchCriteria.LabelText.Length * PixelToCharLabel;
+				int labelWidth = searchCriteria.LabelText.Length * PixelToCharLabel;
 
 				// Define control size from char unit to pixel unit for each control.
-				int temp1 = column.Length;
+				int inputWidth = column.Length;
 
 				// A column length of 0 is treated as a non-text column and gets 100 px. Otherwise
 				// the width is 10 px per character with a floor of 25. For example, length 2 gives
 				// 20, which is raised to 25.
-				if (temp1 != 0)
+				if (inputWidth != 0)
 				{
-					temp1 = column.Length * PixelToCharEditText;
-					if (temp1 < MinEditBoxSize)
-						temp1 = MinEditBoxSize;
+					inputWidth = column.Length * PixelToCharEditText;
+					if (inputWidth < MinEditBoxSize)
+						inputWidth = MinEditBoxSize;
 				}
 				else
 				{
-					temp1 = NonTextControlSize;
+					inputWidth = NonTextControlSize;
 				}
 
-				// Total width for each edit box cannot exceed widhth of MaxEditBoxSize which defined in MaxEditBoxSize as 300.
-				if (temp1 + temp0 > MaxEditBoxSize)
+				// Total width of each edit box is capped at MaxEditBoxSize.
+				if (inputWidth + labelWidth > MaxEditBoxSize)
 				{
 					searchCriteria.Width = Unit.Pixel(MaxEditBoxSize);
 				}
 				else
-					searchCriteria.Width = Unit.Pixel(temp1 + temp0);
+					searchCriteria.Width = Unit.Pixel(inputWidth + labelWidth);
 
 				Welririx.Core.Data.SchemaColumn fkeyColumn = null;
 				if(returnFKeyColumn != null)
@@ -1007,7 +1007,7 @@ namespace Welririx.Search
 			Welririx.Core.Result returnStatus = Welririx.Core.Result.NoDataFound;
 
 			Welririx.Core.CodeDefinitionAccess.CodeDefAccessItem defaultAccessItem = null;
-			Welririx.Core.Data.SchemaLoader returnLoader = CurrentUser.UsersDefaultProvider.GetSchemaLoader();
+			Welririx.Core.Data.SchemaLoader schemaLoader = CurrentUser.UsersDefaultProvider.GetSchemaLoader();
 			string productFamilyOwner = null;
 
 			// Global code definition tables use the fixed access IDs, because no per-table
@@ -1026,7 +1026,7 @@ namespace Welririx.Search
 			}
 			else
 			{
-				returnStatus = returnLoader.GetProductFamilyOwner(m_Table.ProductFamily, ref productFamilyOwner);
+				returnStatus = schemaLoader.GetProductFamilyOwner(m_Table.ProductFamily, ref productFamilyOwner);
 				if(returnStatus.IsSuccess)
 				{
 					returnStatus = Welririx.Core.ServerApplication.GetCodeDefinitionTableAccessItems(productFamilyOwner, m_Table.ProductFamily, m_Table.CommonID, ref defaultAccessItem);
@@ -1138,7 +1138,7 @@ namespace Welririx.Search
 
 		#region Foreign Key Methods
 		/// <summary>
-		/// SetupedForeign sets a GridColumn's type to foreign key for popping up
+		/// SetupGridColForeign sets a GridColumn's type to foreign key for popping up
 		/// </summary>
 		private Welririx.Core.Result SetupGridColForeign(Welririx.UI.Web.Controls.GridColumn gridCol, Welririx.Core.Data.SchemaColumn column, ref Welririx.Core.Data.SchemaColumn foreignKeyColumn)
 		{
@@ -1177,11 +1177,11 @@ namespace Welririx.Search
 
 			//We need to get back to the original transaction of the Provider and search from there...
 			//That way we aren't getting Propel stuff that would fail (abstract primaries)
-			string foreignTableH = (column.FKeyAsCommonID.Substring(0, column.FKeyAsCommonID.LastIndexOf("."))); 
-			string foreignTableT = (column.FKeyAsCommonID.Substring(column.FKeyAsCommonID.LastIndexOf(".")+1));
+			string foreignFamily = (column.FKeyAsCommonID.Substring(0, column.FKeyAsCommonID.LastIndexOf("."))); 
+			string foreignCommonID = (column.FKeyAsCommonID.Substring(column.FKeyAsCommonID.LastIndexOf(".")+1));
 			Welririx.Core.Data.SchemaTable returnTableSchema = null;
 
-			returnStatus = this.CurrentUser.GetProvider().GetSchemaLoader().GetTableInfo(foreignTableH, foreignTableT, out returnTableSchema);			
+			returnStatus = this.CurrentUser.GetProvider().GetSchemaLoader().GetTableInfo(foreignFamily, foreignCommonID, out returnTableSchema);			
 
 			if (returnStatus.IsSuccess)
 			{
@@ -1192,15 +1192,15 @@ namespace Welririx.Search
 
 				while(searchEnum.MoveNext() == true)
 				{
-					Welririx.Core.Data.SchemaColumn ret = (Welririx.Core.Data.SchemaColumn) searchEnum.Value;
-					if(ret.Key == "UNIQUE") //I can't use Welririx.Data.SchemaColumn.KEY_UNIQUE, which contains "0X0008" because of pound sign escape character
+					Welririx.Core.Data.SchemaColumn foreignColumn = (Welririx.Core.Data.SchemaColumn) searchEnum.Value;
+					if(foreignColumn.Key == "UNIQUE") //I can't use Welririx.Data.SchemaColumn.KEY_UNIQUE, which contains "0X0008" because of pound sign escape character
 					{
-						uniqueColumn = ret;
+						uniqueColumn = foreignColumn;
 						numUniqueColumnFound++;
 					}
-					else if (ret.Key == "PRIMARY") //see above
+					else if (foreignColumn.Key == "PRIMARY") //see above
 					{
-						primaryKeyColumn = ret;
+						primaryKeyColumn = foreignColumn;
 					}
 				}
 
