@@ -191,18 +191,18 @@ namespace Welririx.Search
 
 		private void AddMenuBar()
 		{
-			NavigationBar m = new NavigationBar();
-			m.Style["LEFT"] = "0";
-			m.Style["TOP"] = "0";
+			NavigationBar menuBar = new NavigationBar();
+			menuBar.Style["LEFT"] = "0";
+			menuBar.Style["TOP"] = "0";
 
-			m.ID = "SearchDefaultNavBar";
+			menuBar.ID = "SearchDefaultNavBar";
 
 			Button but;
 
 			but = new Button();
 			but.ClickRuleId = "SelectRecord";
 			but.PredefinedType = Button.PredefinedButtons.SELECT;
-			m.AddButton(but);
+			menuBar.AddButton(but);
 			but.ID = "SearchSelectButton";
 
 
@@ -210,32 +210,32 @@ namespace Welririx.Search
 			but.ClickRuleId = "PerformSearch";
 			but.PredefinedType = Button.PredefinedButtons.SEARCH;
 			but.ValidatesPageControls = true;
-			m.AddButton(but);
+			menuBar.AddButton(but);
 			but.ID = "SearchSearchButton";
 
 			but = new Button();
 			but.PredefinedType = Button.PredefinedButtons.PRINT;
-			m.AddButton(but);
+			menuBar.AddButton(but);
 			but.ID = "SearchPrintButton";
 
 			but = new Button();
 			but.PredefinedType = Button.PredefinedButtons.SPACER;
-			m.AddButton(but);
+			menuBar.AddButton(but);
 			but.ID = "SearchSpacerButton";
 
 			but = new Button();
 			but.ClickRuleId = "ClearForm";
 			but.PredefinedType = Button.PredefinedButtons.CLEAR;
-			m.AddButton(but);
+			menuBar.AddButton(but);
 			but.ID = "SearchClearButton";
 
 			but = new Button();
 			but.ClickRuleId = "QuitSearch";
 			but.PredefinedType = Button.PredefinedButtons.CANCEL;
-			m.AddButton(but);
+			menuBar.AddButton(but);
 			but.ID = "SearchCloseButton";
 
-			m_Form.Controls.Add(m);
+			m_Form.Controls.Add(menuBar);
 		}
 
 		//Loops through all available ISearchableControl found on the custom search form

@@ -163,10 +163,10 @@ namespace Welririx.Search
             productFamily = productFamily.ToLower();
             tableName = tableName.ToLower();
 
-            PoolEnumerator pf = tables.GetEnumerator();
-            while (pf.MoveNext())
+            PoolEnumerator tableEnumerator = tables.GetEnumerator();
+            while (tableEnumerator.MoveNext())
             {
-                SchemaTable curTable = pf.Value as SchemaTable;
+                SchemaTable curTable = tableEnumerator.Value as SchemaTable;
                 // The first match wins; if none matches, null is returned and the caller throws.
                 if (curTable.CommonID.ToLower() == tableName && curTable.ProductFamily.ToLower() == productFamily)
                 {
@@ -213,10 +213,10 @@ namespace Welririx.Search
                 }
                 else
                 {
-                    PoolEnumerator pf = schema.Tables.GetEnumerator();
+                    PoolEnumerator tableEnumerator = schema.Tables.GetEnumerator();
                     // Exactly one table is present here, so the first element is the table.
-                    pf.MoveNext();
-                    builder.Table = pf.Value as SchemaTable;
+                    tableEnumerator.MoveNext();
+                    builder.Table = tableEnumerator.Value as SchemaTable;
                 }
 
                 if (builder.Table == null)

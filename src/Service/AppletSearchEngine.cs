@@ -215,7 +215,7 @@ namespace Welririx.Search.Service
             // the query.
             var allOperatives = builder.WhereOperatives == null ? null : builder.WhereOperatives.Descendants(c => (c as IDOpNestCollection) != null
                 ? ((IDOpNestCollection)c).Collection
-                : new DBOperativeCollection()).OfType<IDOperativeByCommonID>().Select(commonOps => commonOps);
+                : new DBOperativeCollection()).OfType<IDOperativeByCommonID>();
 
             if (allOperatives != null)
                 allOperatives.ToList().ForEach(x => CheckIndividualOperative(x));
@@ -264,7 +264,7 @@ namespace Welririx.Search.Service
         private void CheckIndividualOperative(IDOperativeByCommonID operative)
         {
             // Assumes the table array has at least one entry.
-            string table = operative.ProductFamilyAndTableArray[0].sProductFamily;
+            string family = operative.ProductFamilyAndTableArray[0].sProductFamily;
             string thisComponent = operative.QualifiedCommonID;
 
             // this needs to be checked for potential ambig name issue but
@@ -272,12 +272,12 @@ namespace Welririx.Search.Service
             if (thisComponent.IndexOf(".") > -1)
                 thisComponent = thisComponent.Substring(0, thisComponent.LastIndexOf("."));
 
-            string sKey = table + "." + thisComponent;
+            string sKey = family + "." + thisComponent;
 
             if (_components.IndexOf(sKey) < 0)
             {
                 _components.Add(sKey);
-                _context.QueryBuilder.AddTableToQuery(table, thisComponent).Assert("Unable to add table " + sKey + " to query");
+                _context.QueryBuilder.AddTableToQuery(family, thisComponent).Assert("Unable to add table " + sKey + " to query");
             }
         }
     }

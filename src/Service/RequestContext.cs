@@ -70,9 +70,8 @@ namespace Welririx.Search.Service
         public bool SetResultingGridData { get; set; }
 
         /// <summary>
-        /// Fla to indicate that the selected operatives should use the dynamic distinct
-        /// logic.  This is currently only implemented on certain files and will
-        /// manual distinction
+        /// Flag to indicate that the selected operatives should use the dynamic distinct
+        /// logic.
         /// </summary>
         public bool UseDynamicDistinct { get; set; }
 

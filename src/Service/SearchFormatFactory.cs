@@ -12,7 +12,7 @@ namespace Welririx.Search.Service
         public static ISearchFormatter CreateFormatter(Control control)
         {
             // always check the searchables first, then the grids.  searchables are
-            // files to actual search on
+            // fields to actually search on
             if (control is ISearchableControl)
                 return new SearchableControlFormatter(control);
             else if (control is Grid)

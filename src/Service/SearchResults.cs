@@ -5,7 +5,7 @@ namespace Welririx.Search.Service
 {
     /// <summary>
     /// Results from a search.  Result set and actual SQL Statement along
-    /// with the 
+    /// with the operatives that produced them.
     /// </summary>
     public class SearchResults
     {

@@ -36,14 +36,13 @@ namespace Welririx.Search.Service
             FormatControlsForSearching(control);
             var searchables = control.Controls.Cast<Control>()
                 .Descendants(c => c.Controls.Cast<Control>())
-                .OfType<ISearchableControl>()
-                .Select(singleControl => singleControl);
+                .OfType<ISearchableControl>();
 
             // Nested collections are flattened so every common-ID operative can offer an initial
             // value.
             var allOperatives = initialValues == null ? null : initialValues.Descendants(c => (c as IDOpNestCollection) != null
                 ? ((IDOpNestCollection)c).Collection
-                : new DBOperativeCollection()).OfType<IDOperativeByCommonID>().Select(commonOps => commonOps);
+                : new DBOperativeCollection()).OfType<IDOperativeByCommonID>();
 
             searchables.ToList().ForEach(searchable =>
             {

@@ -13,10 +13,10 @@ namespace Welririx.Search.Service
     class ServerControlSelectOperatives
     {
         /// <summary>
-        /// Adds a select operative from a flow and a server control.
+        /// Creates the select operatives for the grid state's columns.
         /// </summary>
         /// <param name="state">The grid state</param>
-        /// <returns>An operative.</returns>
+        /// <returns>The select operatives.</returns>
         public static List<IDOperativeByCommonID> CreateOperatives(GridState state)
         {
             // Every grid column becomes at least one selected column, in grid order.
@@ -60,7 +60,7 @@ namespace Welririx.Search.Service
             else
                 results.Add(new IDOperativeByCommonID(family, bind));
             
-            return results as IEnumerable<IDOperativeByCommonID>;
+            return results;
         }
     }
 }

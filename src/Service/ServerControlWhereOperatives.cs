@@ -161,10 +161,10 @@ namespace Welririx.Search.Service
                             // The first item uses the from operator and the other uses the to
                             // operator; for example ">=" and "<" give a range that includes its
                             // start and excludes its end.
-                            string rangeToConvert = (box == range.Items[0] ? range.FromControlOperation.Trim() : range.ToControlOperation.Trim());
+                            string operation = (box == range.Items[0] ? range.FromControlOperation.Trim() : range.ToControlOperation.Trim());
                             ComparisonOperator op;
 
-                            switch (rangeToConvert)
+                            switch (operation)
                             {
                                 case ">":
                                     op = ComparisonOperator.GreaterThan;
