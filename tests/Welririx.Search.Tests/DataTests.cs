@@ -340,7 +340,7 @@ namespace Welririx.Search.Tests
             Assert.Equal("res_department", table.Name);
         }
             [Fact]
-        public void SearchServiceRefusesAnUnknownRangeOperatorAndAnUndatedDate()
+        public void SearchServiceRefusesAnUnknownRangeOperatorAndAnUnparsableDate()
         {
             Func<string, string, RequestContext> request = (from, text) => new RequestContext
             {

@@ -107,13 +107,13 @@ namespace Welririx.Search.Tests
             Assert.Contains("value=\"E00%\"", page);
             Dictionary<string, object> state = State(page, "sGrid");
             Assert.Equal(new[] { "E001", "E002", "E003", "E005", "E006" }, Column(state, 1)); // E004 has expired
-            // J13: criteria in UseSearchOrder, result columns in ShowSearchOrder
+            // criteria in UseSearchOrder, result columns in ShowSearchOrder
             int[] labels = new[] { ">Number<", ">Department<", ">Status<", ">Manager<", ">Hired<" }.Select(l => page.IndexOf(l)).ToArray();
             Assert.True(labels.All(i => i > 0) && labels.SequenceEqual(labels.OrderBy(i => i)), string.Join(",", labels));
             Assert.Equal(new[] { "Number", "Department", "Status", "Manager", "Hired" },
                 ((object[])state["columns"]).Cast<Dictionary<string, object>>().Skip(1).Take(5).Select(c => (string)c["name"]));
 
-            // J4: a wildcard along a three-level path; an empty box and a drop-down's "0" add no condition
+            // a wildcard along a three-level path; an empty box and a drop-down's "0" add no condition
             var commands = Rule(url, "PerformSearch", "SearchSearchButton", "Welririx.Search.SearchApplet", GridItem("sGrid", state), Hidden(page),
                 Edit("SearchEdit_editbox8", Employee, "Contact.Identity.LastName", "Sm?th"),
                 "<ITEM name=\"SearchCombo_editbox4\" monk=\"" + Employee + "\" dest=\"Status\" kind=\"combo\">0</ITEM>",
@@ -122,7 +122,7 @@ namespace Welririx.Search.Tests
             state = (Dictionary<string, object>)Command(commands, "grid")["state"];
             Assert.Equal(new[] { "E001", "E002", "E006" }, Column(state, 1));
 
-            // J5: the selected row's number goes back to the example's box and the popup closes
+            // the selected row's number goes back to the example's box and the popup closes
             commands = Rule(url, "SelectRecord", "sGrid", "Welririx.Search.SearchApplet", GridItem("sGrid", state, 1), Hidden(page));
             var back = ((object[])Command(commands, "close")["commands"]).Cast<Dictionary<string, object>>().ToList();
             Assert.Equal("txtEmployee", Command(back, "value")["id"]);

@@ -11,25 +11,25 @@ namespace Welririx.Example
     {
         private const string Search = "Controls/EmployeeSearch.ascx";
 
-        /// <summary>J1: the generic search of employees in a popup, searched on open.</summary>
+        /// <summary>The generic search of employees in a popup, searched on open.</summary>
         public Result FindEmployee() { return Open("txtEmployee", true, true); }
 
-        /// <summary>J1: the generic search of the department codes in this window.</summary>
+        /// <summary>The generic search of the department codes in this window.</summary>
         public Result FindDepartment() { return Open("txtDepartment", true); }
 
-        /// <summary>J3: the custom search in a popup.</summary>
+        /// <summary>The custom search in a popup.</summary>
         public Result CustomSearch() { return Open("txtEmployeeKey", true, true, Search); }
 
-        /// <summary>J3: the custom search in a window of its own.</summary>
+        /// <summary>The custom search in a window of its own.</summary>
         public Result CustomSearchWindow() { return Open("txtEmployeeKey", false, true, Search); }
 
-        /// <summary>J3: the custom search with several rows selectable and expired employees left out.</summary>
+        /// <summary>The custom search with several rows selectable and expired employees left out.</summary>
         public Result CustomSearchOptions()
         {
             return Open("txtEmployeeKey", true, true, Search, true, false, "Welririx.Resources", "Employee.ExpireDate");
         }
 
-        /// <summary>J9: the department codes in the view codeView of this page.</summary>
+        /// <summary>The department codes in the view codeView of this page.</summary>
         public Result ShowCodes() { return Open(null, "codeView", 1); }
 
         private Result Open(string sourceId, params object[] args)

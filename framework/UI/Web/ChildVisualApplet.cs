@@ -371,7 +371,7 @@ namespace Welririx.UI.Web
             return res;
         }
 
-        /// <summary>The return column's value (else the key) of the selected row; of several rows, their values in a list.</summary>
+        /// <summary>The return column's value (else the key) of the selected row; of several rows, their values joined by commas.</summary>
         private static object SelectedValue(GridState state, string returnColumnId)
         {
             List<object> values = state.SelectedRows.Select(row => row.Cells.FirstOrDefault(c => returnColumnId != null && (c.Column.Bind == returnColumnId || c.Column.ID == returnColumnId))
